@@ -1,0 +1,27 @@
+// Stand-in for the Tenjin attribution SDK: getInstance returns a client that records its calls.
+using System.Collections.Generic;
+
+public static class Tenjin
+{
+    // Test record: "getInstance <key>", "Connect", "SendEvent <name>" in call order.
+    public static readonly List<string> calls = new List<string>();
+
+    public static BaseTenjin getInstance(string apiKey)
+    {
+        calls.Add("getInstance " + apiKey);
+        return new BaseTenjin();
+    }
+}
+
+public class BaseTenjin
+{
+    public void Connect()
+    {
+        Tenjin.calls.Add("Connect");
+    }
+
+    public void SendEvent(string eventName)
+    {
+        Tenjin.calls.Add("SendEvent " + eventName);
+    }
+}
