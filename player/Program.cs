@@ -1,0 +1,159 @@
+using System;
+using System.Collections.Concurrent;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+/// <summary>
+/// The start: loads scene 0, runs frames at about 30 a second and carries out typed commands,
+/// one per line: wait SECONDS, click PATH [X Y], press PATH, release PATH, key KEY, print PATH,
+/// focus false|true, quit.
+/// </summary>
+public static class Program
+{
+    public const float FrameTime = 1f / 30f;
+
+    public static void Main()
+    {
+        BlockingCollection<string> input = new BlockingCollection<string>();
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+                input.Add(line);
+            input.Add("quit");
+        }) { IsBackground = true }.Start();
+
+        Start();
+        while (true)
+        {
+            Frame();
+            if (!input.TryTake(out string command))
+                continue;
+            Console.WriteLine("> " + command);
+            if (command.Trim() == "quit")
+            {
+                Quit();
+                return;
+            }
+            Run(command, seconds =>
+            {
+                for (int i = 0; i < seconds / FrameTime; i++)
+                    Frame();
+            });
+        }
+    }
+
+    static void Frame()
+    {
+        EngineLoop.Step(FrameTime);
+        Thread.Sleep((int)(FrameTime * 1000));
+    }
+
+    /// <summary>Registers the scenes and loads the splash, as the device does at launch.</summary>
+    public static void Start()
+    {
+        GameScenes.Register();
+        SceneManager.LoadScene(0);
+        EngineLoop.SendApplicationFocus(true);
+        EngineLoop.SendApplicationPause(false);
+    }
+
+    public static void Quit()
+    {
+        EngineLoop.SendApplicationFocus(false);
+        EngineLoop.SendApplicationPause(true);
+        EngineLoop.SendApplicationQuit();
+    }
+
+    /// <summary>Carries out one typed command; wait runs frames through the given action.</summary>
+    public static void Run(string command, Action<float> wait)
+    {
+        string[] parts = command.Trim().Split(' ', 2);
+        string arg = parts.Length > 1 ? parts[1].Trim() : "";
+        switch (parts[0])
+        {
+            case "wait":
+                wait(float.Parse(arg, CultureInfo.InvariantCulture));
+                break;
+            case "click":
+                Click(arg);
+                break;
+            case "press":
+                GameScenes.Touchables[Find(arg)].press();
+                break;
+            case "release":
+                GameScenes.Touchables[Find(arg)].release();
+                break;
+            case "key":
+                Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                break;
+            case "print":
+                Print(Find(arg).transform, "");
+                break;
+            case "focus":
+                bool focus = bool.Parse(arg);
+                EngineLoop.SendApplicationFocus(focus);
+                EngineLoop.SendApplicationPause(!focus);
+                break;
+            case "":
+                break;
+            default:
+                Console.WriteLine("Unknown command: " + parts[0]);
+                break;
+        }
+    }
+
+    /// <summary>Finds an object by its path from a root, e.g. Canvas/Lines/Line_Gun.</summary>
+    public static GameObject Find(string path)
+    {
+        string[] parts = path.Split('/', 2);
+        foreach (GameObject root in EngineLoop.RootObjects().Where(g => g.name == parts[0]))
+        {
+            Transform found = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+            if (found != null)
+                return found.gameObject;
+        }
+        throw new ArgumentException("No object at " + path);
+    }
+
+    /// <summary>Clicks a button, or a pointer-click handler at an optional screen point "PATH X Y".</summary>
+    public static void Click(string arg)
+    {
+        string[] parts = arg.Split(' ');
+        GameObject go = Find(parts[0]);
+        if (parts.Length == 3)
+            Input.mousePosition = new Vector3(float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture), 0);
+        if (!go.activeInHierarchy)
+        {
+            Console.WriteLine(parts[0] + " is not active");
+            return;
+        }
+        Button button = go.GetComponent<Button>();
+        if (button != null)
+        {
+            if (button.interactable)
+                button.onClick.Invoke();
+            else
+                Console.WriteLine(parts[0] + " is not interactable");
+        }
+        foreach (IPointerClickHandler handler in go.GetComponents<IPointerClickHandler>())
+            handler.OnPointerClick(new PointerEventData(null) { position = Input.mousePosition });
+    }
+
+    static void Print(Transform t, string indent)
+    {
+        GameObject go = t.gameObject;
+        string text = go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text ?? go.GetComponent<InputField>()?.text;
+        Button button = go.GetComponent<Button>();
+        Console.WriteLine(indent + go.name + (go.activeInHierarchy ? "" : " (inactive)") + (button != null && !button.interactable ? " (not interactable)" : "")
+            + (text != null ? ": " + text : ""));
+        foreach (Transform child in t)
+            Print(child, indent + "  ");
+    }
+}
