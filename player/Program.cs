@@ -14,7 +14,7 @@ using UnityEngine.UI;
 /// one per line: wait SECONDS, click PATH [X Y], press PATH, release PATH, key KEY, print PATH,
 /// focus false|true, quit.
 /// </summary>
-public static class Program
+public static class Player
 {
     public const float FrameTime = 1f / 30f;
 
