@@ -58,7 +58,7 @@ namespace CrossPromotion
 			if (AssetsTimeStamp.ContainsKey(dateKey))
 			{
 				System.DateTime result;
-				if (System.DateTime.TryParse(AssetsTimeStamp[dateKey], out result))
+				if (System.DateTime.TryParse(AssetsTimeStamp[dateKey], null, System.Globalization.DateTimeStyles.AdjustToUniversal, out result))
 				{
 					return result;
 				}
