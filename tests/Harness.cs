@@ -38,21 +38,19 @@ public static class Harness
                 object first = initial[f];
                 f.SetValue(null, first is ICollection && !(first is Array) ? Activator.CreateInstance(first.GetType()) : first);
             }
-            else if (value is IList list && !(list is Array))
-                list.Clear();
-            else if (value is IDictionary dict)
-                dict.Clear();
+            else if (value != null && !(value is Array))
+                value.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(value, null);
         }
     }
 
     /// <summary>Starts from scene 0 with a new save folder (or the given one) and runs until the game scene is up.</summary>
-    public static void Start(Action<ABTest_Save, ABTest_3_Save, GPJSON> variant = null, string dataPath = null, bool untilGame = true)
+    public static void Start(Action<ABTest_Save, ABTest_3_Save, GPJSON> variant = null, string dataPath = null, bool untilGame = true, string locale = "en_US.UTF-8")
     {
         Reset();
         DataPath = dataPath ?? Directory.CreateTempSubdirectory("game-test-").FullName;
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", DataPath);
         Environment.SetEnvironmentVariable("GAME_NETWORK", null);
-        Environment.SetEnvironmentVariable("LC_ALL", "en_US.UTF-8");
+        Environment.SetEnvironmentVariable("LC_ALL", locale);
         GameScenes.Variant = variant;
         Player.Start();
         if (untilGame)
@@ -82,6 +80,11 @@ public static class Harness
         }
         return condition();
     }
+
+    public const string Row0 = "Canvas/Lines/Line_Gun/";
+    public const string Row1 = "Canvas/Lines/Line_Revolver/";
+
+    public static LineManager Line(int number) { return LinesCalculator._Instance.lines[number]; }
 
     public static GameObject Find(string path) { return Player.Find(path); }
     public static void Click(string path) { Player.Click(path); }
