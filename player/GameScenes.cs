@@ -23,7 +23,7 @@ public static class GameScenes
 
     static readonly (string name, int bullets)[] Guns =
     {
-        ("Antique Gun", 6), ("Double Action Revolver", 6), ("Camera", 10), ("Robot", 12), ("Bazooka", 4),
+        ("Antique Gun", 6), ("Double Action Revolver", 6), ("Camera", 10), ("Robot", 12), ("Crossbow", 4),
     };
 
     public static void Register()
@@ -212,6 +212,16 @@ public static class GameScenes
         flash.speed = 0.05f;
         flash.iterationCount = 2;
         gun.gunAnims = new List<AnimationClass> { body, slide, muzzle, flash };
+        if (parent.transform.Find("GunName").GetComponent<TextMeshPro>().text == "Crossbow")
+        {
+            CrossBowScript bow = body.gameObject.AddComponent<CrossBowScript>();
+            bow.lr = body.gameObject.AddComponent<LineRenderer>();
+            bow.topHolder = Obj("Top", body.gameObject).transform;
+            bow.topHolder.localPosition = new Vector3(0, 20);
+            bow.middleHolder = slide.transform;
+            bow.bottomHolder = Obj("Bottom", body.gameObject).transform;
+            bow.bottomHolder.localPosition = new Vector3(0, -20);
+        }
         return gun;
     }
 
@@ -350,6 +360,10 @@ public static class GameScenes
         LevelUpScript levelUp = Add<LevelUpScript>("LevelUpPanel", root, false);
         w.levelUpPanel = levelUp.gameObject;
         w.levelUpScript = levelUp;
+        ScaleOnEnable pop = levelUp.gameObject.AddComponent<ScaleOnEnable>();
+        pop.startScale = Vector3.zero;
+        pop.endScale = Vector3.one;
+        pop.playTime = 0.4f;
         levelUp.oldButtons = Obj("OldButtons", w.levelUpPanel);
         levelUp.normalBtnTxt = Text("Text", Button("ClaimButton", levelUp.oldButtons, () => game.ClaimLevelUp(1)).gameObject);
         levelUp.dblBtn = Button("DoubleButton", levelUp.oldButtons, () => game.ClaimLevelUp(2));
@@ -538,6 +552,8 @@ public static class GameScenes
         GameObject hints = Obj("Tutorial", canvas);
         string[] texts = { "Tap the gun to shoot faster", "Upgrade the fire rate", "", "Buy a new row" };
         tutorial.hints = texts.Select((t, i) => Text("Hint" + i, hints, t).gameObject).ToList();
+        foreach (GameObject hint in tutorial.hints)
+            hint.AddComponent<SineMovement>().measure = 10;
     }
 
     static void BuildCrossPromotion(GameObject canvas)
