@@ -39,6 +39,7 @@ public static class GameScenes
         sdk.interstitialUnits = new[] { "interstitial-unit" };
         sdk.bannerUnits = new[] { "banner-unit" };
         sdk.rewardedVideoUnits = new[] { "rewarded-video-unit" };
+        sdk.networksTest = true; // the cheats' networks test panel shows MoPubTestPopup's units, so they are loaded too
         Add<FBManager>("FBManager");
 
         GameObject canvas = Obj("SplashCanvas");

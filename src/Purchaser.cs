@@ -60,6 +60,10 @@ public class Purchaser : MonoBehaviour, IStoreListener
                 infos.Add(new SubscriptionManager(product, null).getSubscriptionInfo());
         }
         PurchaseHandler._Instance.OnSubscribe();
+        // PowerUpsHandler's launch check of the daily bonus runs before the store answers, so a
+        // member is only known here.
+        if (PurchaseHandler._Instance.IsVIPMember())
+            PowerUpsHandler._Instance.ResetDailyTimer();
     }
 
     public void BuySubscription()
@@ -76,7 +80,9 @@ public class Purchaser : MonoBehaviour, IStoreListener
     {
         if (controller == null)
         {
-            WindowManager._Instance.loadingPanel.SetActive(false);
+            // A frame later, as a store answer would be: SubscriptionClass shows the loading panel
+            // after this call returns.
+            StartCoroutine(NextFrame(() => WindowManager._Instance.loadingPanel.SetActive(false)));
             return;
         }
         WindowManager._Instance.loadingPanel.SetActive(true);
@@ -109,7 +115,7 @@ public class Purchaser : MonoBehaviour, IStoreListener
     {
         if (controller == null || !AdvertisementManager._Instance.CheckConnection())
         {
-            ShowRestoreResult(NotificationWindow.alertMode.noInternet);
+            StartCoroutine(NextFrame(() => ShowRestoreResult(NotificationWindow.alertMode.noInternet)));
             return;
         }
         extensions.GetExtension<IAppleExtensions>().RestoreTransactions(result =>
@@ -118,6 +124,12 @@ public class Purchaser : MonoBehaviour, IStoreListener
             purchased?.Invoke();
             ShowRestoreResult(result && PurchaseHandler._Instance.IsVIPMember() ? NotificationWindow.alertMode.restoreDone : NotificationWindow.alertMode.nothingToRestore);
         });
+    }
+
+    System.Collections.IEnumerator NextFrame(Action action)
+    {
+        yield return null;
+        action();
     }
 
     void ShowRestoreResult(NotificationWindow.alertMode mode)

@@ -22,11 +22,15 @@ public static class Harness
 
     static Dictionary<FieldInfo, object> initial;
 
-    /// <summary>A fresh process state: engine, the game's statics (as first seen) and the stand-ins' records.</summary>
+    /// <summary>
+    /// A fresh process state: engine, the game's statics (as first seen) and the stand-ins' records.
+    /// The cross-promotion kit is left to its own tests.
+    /// </summary>
     public static void Reset()
     {
         EngineLoop.Reset();
-        IEnumerable<FieldInfo> statics = typeof(GameMaster).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.IsEnum)
+        IEnumerable<FieldInfo> statics = typeof(GameMaster).Assembly.GetTypes()
+            .Where(t => !t.IsGenericTypeDefinition && !t.IsEnum && t.Namespace != "CrossPromotion")
             .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
             .Where(f => !f.IsLiteral).ToList();
         initial ??= statics.Where(f => !f.IsInitOnly).ToDictionary(f => f, f => f.GetValue(null));

@@ -15,7 +15,7 @@ public class RowsTests
     {
         Start();
         LinesCalculator lines = LinesCalculator._Instance;
-        Assert.Equal(new[] { "Line_Gun", "Line_Revolver", "Line_Camera", "Line_Robot", "Line_Bazooka" }, lines.lines.Select(l => l.name));
+        Assert.Equal(new[] { "Line_Gun", "Line_Revolver", "Line_Camera", "Line_Robot", "Line_Crossbow" }, lines.lines.Select(l => l.name));
         Assert.Equal(new[] { 0, 1, 2, 3, 4 }, lines.lines.Select(l => l.lineNumber));
         Assert.Equal(new[] { 0, 2, 5, 10, 15 }, lines.lines.Select(l => l.levelToOpen));
         Assert.Equal(lines.evenColor, lines.lines[2].GetComponent<Image>().color);
@@ -36,8 +36,8 @@ public class RowsTests
     }
 
     [Theory]
-    [InlineData(1, new[] { "Spacer", "Line_Bazooka", "Line_Robot", "Line_Camera", "Line_Gun", "Line_Revolver" }, "Line_Revolver")]
-    [InlineData(2, new[] { "Spacer", "Line_Robot", "Line_Bazooka", "Line_Revolver", "Line_Camera", "Line_Gun" }, "Line_Gun")]
+    [InlineData(1, new[] { "Spacer", "Line_Crossbow", "Line_Robot", "Line_Camera", "Line_Gun", "Line_Revolver" }, "Line_Revolver")]
+    [InlineData(2, new[] { "Spacer", "Line_Robot", "Line_Crossbow", "Line_Revolver", "Line_Camera", "Line_Gun" }, "Line_Gun")]
     public void AnOrderedVariantPlacesAndNumbersTheRowsByItsList(int order, string[] hierarchy, string firstRow)
     {
         Start((ab, ab3, gp) => { ab.IsGunOrder = true; ab.GunsOrder = order; });
