@@ -22,7 +22,7 @@ public class PowerUpTests
     public void OfferRidesOnTheNextTargetAndItsButtonOpensTheMode()
     {
         Start();
-        UnityEngine.Random.InitState(8);
+        UnityEngine.Random.InitState(9);
         Earn(1000);
         Click(Gun + "Buttons/RateButton");
         Frames(29);

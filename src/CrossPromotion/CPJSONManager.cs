@@ -84,7 +84,7 @@ namespace CrossPromotion
             {
                 server = value;
                 // UNDEFINED leaves only the path as the request URL. Any value other than
-                // Production goes to the preprod host.
+                // PROD goes to the preprod host.
                 DESIRED_URL = (value == REQUEST_SERVER.UNDEFINED ? "" : (value == REQUEST_SERVER.PROD ? PROD_URL : PREPROD_URL));
                 UpdateRequestURL();
             }
