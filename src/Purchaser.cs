@@ -60,10 +60,6 @@ public class Purchaser : MonoBehaviour, IStoreListener
                 infos.Add(new SubscriptionManager(product, null).getSubscriptionInfo());
         }
         PurchaseHandler._Instance.OnSubscribe();
-        // PowerUpsHandler's launch check of the daily bonus runs before the store answers, so a
-        // member is only known here.
-        if (PurchaseHandler._Instance.IsVIPMember())
-            PowerUpsHandler._Instance.ResetDailyTimer();
     }
 
     public void BuySubscription()

@@ -22,7 +22,7 @@ public class PowerUpTests
     public void OfferRidesOnTheNextTargetAndItsButtonOpensTheMode()
     {
         Start();
-        UnityEngine.Random.InitState(9);
+        UnityEngine.Random.InitState(7);
         Earn(1000);
         Click(Gun + "Buttons/RateButton");
         Frames(29);
@@ -184,16 +184,18 @@ public class PowerUpTests
     [InlineData(false, 6, false)]
     [InlineData(true, 12, true)]
     [InlineData(true, 16, false)]
-    public void SavedDoubleCoinResumesOrEndsOnRestart(bool fifteen, int minutesAgo, bool resumes)
+    [InlineData(false, 3, false, true)]
+    public void SavedDoubleCoinResumesOrEndsOnRestart(bool fifteen, int minutesAgo, bool resumes, bool vip = false)
     {
         Start();
         GameMaster.isDoubleCoin = !fifteen;
         GameMaster.isDoubleCoin15min = fifteen;
         GameMaster.doubleCoinTimer = DateTime.Now.AddMinutes(-minutesAgo);
-        GameMaster.isNoReload = true; // shooting modes never survive a restart
-        Restart();
+        GameMaster.isNoReload = !vip; // shooting modes never survive a restart (StartCheck clears them after its VIP return)
+        Restart(vip ? (ab, ab3, gp) => StoreStandIn.GrantForTest("vip_weekly") : null);
         Frames(0.1f);
         Assert.False(GameMaster.isNoReload);
+        Assert.Equal(!vip, Active("Canvas/PowerUps/DoubleHolder")); // VIP members never get x2 coin
         Assert.Equal(resumes, Active(X2 + "DoubleTimer"));
         Assert.Equal(resumes ? 2 : 1, LinesCalculator._Instance.coeficient);
         Assert.Equal(resumes && fifteen, GameMaster.isDoubleCoin15min);

@@ -96,15 +96,12 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        // Answers a frame later with OnInitialized.
+        // Answers at once with OnInitialized: the owned products are known before the game's other Start calls read them.
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new StandInStore { listener = listener, products = new ProductCollection { all = builder.products.ToArray() } };
-            PluginRunner.NextFrame(() =>
-            {
-                Debug.Log("Store: initialised with " + store.products.all.Length + " products");
-                listener.OnInitialized(store, store);
-            });
+            Debug.Log("Store: initialised with " + store.products.all.Length + " products");
+            listener.OnInitialized(store, store);
         }
     }
 
