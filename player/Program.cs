@@ -151,7 +151,11 @@ public static class Player
         GameObject go = t.gameObject;
         string text = go.GetComponent<TMP_Text>()?.text ?? go.GetComponent<Text>()?.text ?? go.GetComponent<InputField>()?.text;
         Button button = go.GetComponent<Button>();
+        ParticleSystem particles = go.GetComponent<ParticleSystem>();
+        Animator animator = go.GetComponent<Animator>();
         Console.WriteLine(indent + go.name + (go.activeInHierarchy ? "" : " (inactive)") + (button != null && !button.interactable ? " (not interactable)" : "")
+            + (particles != null && particles.playCount > 0 ? " (played " + particles.playCount + ")" : "")
+            + (animator != null && animator.played.Count > 0 ? " (animated " + string.Join(", ", animator.played) + ")" : "")
             + (text != null ? ": " + text : ""));
         foreach (Transform child in t)
             Print(child, indent + "  ");
