@@ -143,16 +143,6 @@ public class PowerUpsHandler : MonoBehaviour
     void StartCheck()
     {
         CheckTimeMoney();
-        // VIP members never get the x2 coin timer: both saved flags are cleared and the holders
-        // are hidden.
-        if(PurchaseHandler._Instance.IsVIPMember()) {
-            doubleHolder.SetActive(false);
-            newDoubleHolder.SetActive(false);
-            GameMaster.isDoubleCoin = false;
-            GameMaster.isDoubleCoin15min = false;
-            return;
-        }
-
         System.TimeSpan result = new System.TimeSpan(0,0,0);
         // Shooting power-ups never survive a restart. Only the x2 coin boost is resumed.
         GameMaster.isFurry = false;
@@ -164,6 +154,16 @@ public class PowerUpsHandler : MonoBehaviour
         GameMaster.isNucleared = false;
         GameMaster.isDoubleNucleared = false;
         GameMaster.powerUpModeTimer = DateTime.Now;
+
+        // VIP members never get the x2 coin timer: both saved flags are cleared and the holders
+        // are hidden.
+        if(PurchaseHandler._Instance.IsVIPMember()) {
+            doubleHolder.SetActive(false);
+            newDoubleHolder.SetActive(false);
+            GameMaster.isDoubleCoin = false;
+            GameMaster.isDoubleCoin15min = false;
+            return;
+        }
 
         // Remaining time is the duration minus the time elapsed since the saved start. Example: a
         // 5 minute boost started 3 minutes before launch leaves 2 minutes. With neither flag set,

@@ -191,7 +191,7 @@ public class PowerUpTests
         GameMaster.isDoubleCoin = !fifteen;
         GameMaster.isDoubleCoin15min = fifteen;
         GameMaster.doubleCoinTimer = DateTime.Now.AddMinutes(-minutesAgo);
-        GameMaster.isNoReload = !vip; // shooting modes never survive a restart (StartCheck clears them after its VIP return)
+        GameMaster.isNoReload = true; // shooting modes never survive a restart
         Restart(vip ? (ab, ab3, gp) => StoreStandIn.GrantForTest("vip_weekly") : null);
         Frames(0.1f);
         Assert.False(GameMaster.isNoReload);
