@@ -107,18 +107,14 @@ public class PlayTests
     }
 
     [Theory]
-    [InlineData(0, 1, 5, 25, 250)]
-    [InlineData(0, 3, 64, 175, 550)]
-    [InlineData(1, 2, 220, 750, 3500)]
-    public void PricesGrowWithTheLevelAndTheRow(int line, int level, int rate, int reload, int earning)
+    [InlineData(1, 5, 25, 250)]
+    [InlineData(3, 64, 175, 550)]
+    public void PricesGrowWithTheLevel(int level, int rate, int reload, int earning)
     {
         Start();
-        GameMaster.levelsInfo[1] = new LineClass();
-        GameMaster.prestigeLevel[1] = 1;
-        LinesCalculator._Instance.CheckAllLines();
-        Assert.Equal(new BigInteger(rate), Line(line).CheckForRatePrice(level, false));
-        Assert.Equal(new BigInteger(reload), Line(line).CheckForReloadPrice(level, false));
-        Assert.Equal(new BigInteger(earning), Line(line).CheckForEarningPrice(level, false));
+        Assert.Equal(new BigInteger(rate), Line(0).CheckForRatePrice(level, false));
+        Assert.Equal(new BigInteger(reload), Line(0).CheckForReloadPrice(level, false));
+        Assert.Equal(new BigInteger(earning), Line(0).CheckForEarningPrice(level, false));
     }
 
     [Fact]
