@@ -5,7 +5,7 @@ namespace TapticPlugin
 {
     public static class TapticManager
     {
-        // Test record: "Impact Light", "Notification Success", "Selection" in call order.
+        // Test record: "Impact Light", "Notification Success" in call order.
         public static readonly List<string> calls = new List<string>();
 
         public static void Impact(ImpactFeedback feedback)
@@ -16,11 +16,6 @@ namespace TapticPlugin
         public static void Notification(NotificationFeedback feedback)
         {
             calls.Add("Notification " + feedback);
-        }
-
-        public static void Selection()
-        {
-            calls.Add("Selection");
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public static class Tenjin
 {
-    // Test record: "getInstance <key>", "Connect", "SendEvent <name>" in call order.
+    // Test record: "getInstance <key>", "Connect" in call order.
     public static readonly List<string> calls = new List<string>();
 
     public static BaseTenjin getInstance(string apiKey)
@@ -18,10 +18,5 @@ public class BaseTenjin
     public void Connect()
     {
         Tenjin.calls.Add("Connect");
-    }
-
-    public void SendEvent(string eventName)
-    {
-        Tenjin.calls.Add("SendEvent " + eventName);
     }
 }

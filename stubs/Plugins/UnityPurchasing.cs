@@ -21,13 +21,11 @@ namespace UnityEngine.Purchasing
     public interface IStoreController
     {
         ProductCollection products { get; }
-        void InitiatePurchase(Product product);
         void InitiatePurchase(string productId);
     }
 
     public interface IStoreExtension { }
     public interface IExtensionProvider { T GetExtension<T>() where T : IStoreExtension; }
-    public interface IGooglePlayStoreExtensions : IStoreExtension { void RestoreTransactions(Action<bool> callback); }
     public interface IAppleExtensions : IStoreExtension { void RestoreTransactions(Action<bool> callback); }
 
     // The one way to make the store pay, for tests only: the product counts as owned from then on.
@@ -57,7 +55,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; }
         public ProductMetadata metadata { get; } = new ProductMetadata();
         public bool hasReceipt => StoreStandIn.owned.ContainsKey(definition.id);
-        public string receipt => hasReceipt ? "{\"Store\":\"StandIn\",\"TransactionID\":\"test-" + definition.id + "\",\"Payload\":\"\"}" : null;
 
         internal Product(string id, ProductType type)
         {
@@ -105,7 +102,7 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    class StandInStore : IStoreController, IExtensionProvider, IGooglePlayStoreExtensions, IAppleExtensions
+    class StandInStore : IStoreController, IExtensionProvider, IAppleExtensions
     {
         internal IStoreListener listener;
         public ProductCollection products { get; internal set; }

@@ -52,19 +52,6 @@ namespace UnityEngine
         {
             return EngineLoop.Clone(original, parent);
         }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            T copy = EngineLoop.Clone(original, null);
-            GameObject go = copy as GameObject ?? (copy as Component).gameObject;
-            go.transform.position = position;
-            return copy;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return EngineLoop.LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<T>().FirstOrDefault();
-        }
     }
 
     public sealed class GameObject : Object
@@ -75,8 +62,6 @@ namespace UnityEngine
         internal bool isPrefab;
         internal bool pending;
         readonly Transform transformValue;
-
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
 
@@ -110,8 +95,6 @@ namespace UnityEngine
             activeSelfValue = value;
             EngineLoop.RefreshTree(this);
         }
-
-        public bool CompareTag(string t) { return tag == t; }
 
         internal void Attach(Component c)
         {
@@ -166,25 +149,11 @@ namespace UnityEngine
         public GameObject gameObject { get { return go; } }
         public Transform transform { get { return go?.transform; } }
         public override string name { get { return go?.name; } set { go.name = value; } }
-        public string tag { get { return go.tag; } set { go.tag = value; } }
-
-        public bool CompareTag(string t) { return go.tag == t; }
         public T GetComponent<T>() { return go.GetComponent<T>(); }
         public Component GetComponent(Type type) { return go.GetComponent(type); }
         public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = transform; t != null; t = t.parent)
-            {
-                T found = t.gameObject.GetComponent<T>();
-                if (found != null)
-                    return found;
-            }
-            return default(T);
-        }
     }
 
     public class Behaviour : Component
@@ -216,11 +185,6 @@ namespace UnityEngine
             MethodInfo m = EngineLoop.FindMethod(GetType(), methodName, 0);
             return StartCoroutine((IEnumerator)m.Invoke(this, null));
         }
-
-        public void StopCoroutine(Coroutine routine) { EngineLoop.coroutines.Remove(routine); }
-        public void StopAllCoroutines() { EngineLoop.coroutines.RemoveAll(c => c.owner == (object)this); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }
@@ -649,7 +613,6 @@ namespace UnityEngine
         {
             GameObject copy = new GameObject(source.name);
             copy.activeSelfValue = source.activeSelfValue;
-            copy.tag = source.tag;
             map[source] = copy;
             map[source.transform] = copy.transform;
             copy.transform.CopyFrom(source.transform);

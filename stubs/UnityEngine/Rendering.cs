@@ -159,13 +159,10 @@ namespace UnityEngine.Video
             get { return urlValue; }
             set { urlValue = value; prepareFrame = -1; isPlaying = false; }
         }
-        readonly Dictionary<ushort, bool> audioTracks = new Dictionary<ushort, bool>();
-        readonly Dictionary<ushort, bool> mutes = new Dictionary<ushort, bool>();
 
         public bool isPrepared { get { return prepareFrame >= 0 && Time.frameCount > prepareFrame; } }
         public bool isPlaying { get; private set; }
         public Texture texture { get { return isPrepared ? new Texture2D(16, 16) { name = url } : null; } }
-        public AudioSource targetAudioSource { get; private set; }
 
         public void Prepare()
         {
@@ -180,10 +177,9 @@ namespace UnityEngine.Video
         }
 
         public void Stop() { isPlaying = false; }
-        public void EnableAudioTrack(ushort trackIndex, bool enabled) { audioTracks[trackIndex] = enabled; }
-        public bool IsAudioTrackEnabled(ushort trackIndex) { return audioTracks.TryGetValue(trackIndex, out bool on) && on; }
-        public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { targetAudioSource = source; }
-        public void SetDirectAudioMute(ushort trackIndex, bool mute) { mutes[trackIndex] = mute; }
-        public bool GetDirectAudioMute(ushort trackIndex) { return mutes.TryGetValue(trackIndex, out bool m) && m; }
+        // There is no sound here, so the audio settings are accepted and dropped.
+        public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
+        public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
+        public void SetDirectAudioMute(ushort trackIndex, bool mute) { }
     }
 }

@@ -39,12 +39,6 @@ namespace UnityEngine
             set { localPosition = parentValue == null ? value : value - parentValue.position; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return parentValue == null ? localEulerAngles : parentValue.eulerAngles + localEulerAngles; }
-            set { localEulerAngles = parentValue == null ? value : value - parentValue.eulerAngles; }
-        }
-
         public Transform root { get { return parentValue == null ? this : parentValue.root; } }
         public int childCount { get { return children.Count; } }
 
@@ -63,11 +57,6 @@ namespace UnityEngine
             return current;
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentValue != null ? parentValue.children.IndexOf(this) : 0;
-        }
-
         public void SetSiblingIndex(int index)
         {
             if (parentValue == null)
@@ -75,9 +64,6 @@ namespace UnityEngine
             parentValue.children.Remove(this);
             parentValue.children.Insert(Mathf.Clamp(index, 0, parentValue.children.Count), this);
         }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 

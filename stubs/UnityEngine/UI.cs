@@ -19,7 +19,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveListener(UnityAction call) { listeners.Remove(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
-        public int listenerCount { get { return listeners.Count; } }
 
         internal override void CopyListeners(UnityEventBase from, Func<Delegate, Delegate> remap)
         {
