@@ -526,11 +526,15 @@ public static class GameScenes
         kelash.anim = kelash.gameObject.AddComponent<Animator>();
         kelash.shootParticle = Particles("Shot", kelash.gameObject);
         kelash.kelashHolder = Obj("Holder", kelash.gameObject);
+        kelash.anim.states["reload"] = Clip(1f, false, (1f, "ReadyToShoot"));
         Subscribe_Laser laser = Add<Subscribe_Laser>("Laser", panel);
         laser.shootParticle = Particles("Shot", laser.gameObject);
         laser.hatParticle = Particles("Hat", laser.gameObject);
         laser.sprites = new List<Sprite> { Sprite("Hat1"), Sprite("Hat2") };
         laser.target = Image("Target", laser.gameObject);
+        Animator laserAnim = laser.gameObject.AddComponent<Animator>();
+        laserAnim.defaultState = "Laser_Shoot";
+        laserAnim.states["Laser_Shoot"] = Clip(2f, true, (0.5f, "Shoot"), (0.8f, "HatParticle"));
         Subscribe_M60 m60 = Add<Subscribe_M60>("M60", panel);
         m60.gameObject.AddComponent<Animator>();
         m60.holder = Obj("Holder", m60.gameObject);
@@ -546,6 +550,14 @@ public static class GameScenes
         oldOrNew.newOldObj = Obj("Offer", oldOrNew.newPanel);
         oldOrNew.newSubObj = Obj("Badge", oldOrNew.newPanel, false);
         Button("CloseButton", panel, () => { panel.SetActive(false); oldOrNew.ShowOldObj(); });
+    }
+
+    /// <summary>An animation clip with its events, as the scene's animation assets hold them.</summary>
+    static AnimationClip Clip(float length, bool loop, params (float time, string function)[] events)
+    {
+        AnimationClip clip = new AnimationClip { length = length, isLooping = loop };
+        clip.events.AddRange(events.Select(e => new AnimationEvent { time = e.time, functionName = e.function }));
+        return clip;
     }
 
     static void BuildTutorial(GameObject canvas, Tutorial tutorial)

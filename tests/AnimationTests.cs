@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Harness;
@@ -77,6 +78,24 @@ public class AnimationTests
         Player.Run("key N", null);
         Frames(0.75f);
         Assert.Contains("trigger:reload", kelash.played);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void LaserAndKelashinkovRunOnTheirAnimationEvents()
+    {
+        Start();
+        Click("Canvas/VIPEntry/VIPButton");
+        const string Panel = "Canvas/Windows/SubscriptionPanel/";
+        // The Kelashinkov is ready at 2.9 s, fires 10 shots 1.2 s apart from 4.1 s, reloads for 2.2 s
+        // and fires again at 18.3 s.
+        Frames(19);
+        Assert.Equal(11, Find(Panel + "Kelashinkov/Shot").GetComponent<ParticleSystem>().playCount);
+        Assert.Equal(2, Find(Panel + "Kelashinkov").GetComponent<Animator>().played.Count(p => p == "trigger:reload"));
+        // The Laser's 2 s loop fires Shoot at 0.5 s and HatParticle at 0.8 s.
+        Assert.Equal(10, Find(Panel + "Laser/Shot").GetComponent<ParticleSystem>().playCount);
+        Assert.Equal(10, Find(Panel + "Laser/Hat").GetComponent<ParticleSystem>().playCount);
+        Assert.NotNull(Find(Panel + "Laser/Target").GetComponent<UnityEngine.UI.Image>().sprite);
         Assert.Empty(EngineLoop.Exceptions);
     }
 }

@@ -515,7 +515,7 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        /// <summary>Runs one frame: pending scene load, Start, Update, coroutines, LateUpdate, then destruction.</summary>
+        /// <summary>Runs one frame: pending scene load, Start, Update, coroutines, animators, LateUpdate, then destruction.</summary>
         public static void Step(float deltaTime)
         {
             Time.Advance(deltaTime);
@@ -546,6 +546,8 @@ namespace UnityEngine
                         coroutines.Remove(c);
                 }
             }
+            foreach (Animator a in LiveObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Animator>()).Where(a => a.enabled).ToList())
+                a.Tick(deltaTime);
             RunUpdate("LateUpdate");
             foreach (Object o in destroyQueue.ToList())
                 DestroyNow(o);

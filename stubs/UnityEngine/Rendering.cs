@@ -80,13 +80,80 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>An animation event: at its time in the clip, the function is sent to the object's scripts.</summary>
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+    }
+
+    /// <summary>A clip holds no curves here, only its length, looping and events.</summary>
+    public class AnimationClip : Object
+    {
+        public float length = 1f;
+        public bool isLooping;
+        public readonly List<AnimationEvent> events = new List<AnimationEvent>();
+    }
+
     public class Animator : Behaviour
     {
         /// <summary>States played and triggers set, in order, since there is no animation here.</summary>
         public readonly List<string> played = new List<string>();
+        /// <summary>The states that have a clip, by name; a trigger enters the state of its name.</summary>
+        public readonly Dictionary<string, AnimationClip> states = new Dictionary<string, AnimationClip>();
+        /// <summary>Entered on the first frame, and again when a state that does not loop ends.</summary>
+        public string defaultState;
+        string current;
+        float stateTime;
+        bool entered;
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { played.Add(stateName); }
-        public void SetTrigger(string name) { played.Add("trigger:" + name); }
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            played.Add(stateName);
+            Enter(stateName);
+        }
+
+        public void SetTrigger(string name)
+        {
+            played.Add("trigger:" + name);
+            Enter(name);
+        }
+
+        void Enter(string state)
+        {
+            entered = true;
+            if (states.ContainsKey(state))
+            {
+                current = state;
+                stateTime = 0;
+            }
+        }
+
+        /// <summary>Advances the current state, sending the events passed as messages.</summary>
+        internal void Tick(float deltaTime)
+        {
+            if (!entered)
+                Enter(defaultState ?? "");
+            while (current != null && states.TryGetValue(current, out AnimationClip clip))
+            {
+                float from = stateTime;
+                stateTime = Mathf.Min(from + deltaTime, clip.length);
+                deltaTime -= stateTime - from;
+                bool end = stateTime >= clip.length;
+                foreach (AnimationEvent e in clip.events.Where(e => e.time >= from && (e.time < stateTime || end)).ToList())
+                {
+                    foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>().Where(mb => mb.isActiveAndEnabled))
+                        EngineLoop.Send(mb, e.functionName);
+                }
+                if (!end)
+                    return;
+                stateTime = 0;
+                if (!clip.isLooping)
+                    current = defaultState;
+                if (deltaTime <= 0)
+                    return;
+            }
+        }
     }
 
     public class AudioSource : Behaviour
