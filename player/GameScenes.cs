@@ -285,13 +285,13 @@ public static class GameScenes
 
         p.doubleHolder = Obj("DoubleHolder", root);
         p.old5MinBtn = Obj("Old5Min", p.doubleHolder);
-        p.doubleBtn = Button("DoubleButton", p.old5MinBtn, () => PowerUpsHandler._Instance.StartDoubleCoin()).gameObject;
+        p.doubleBtn = Button("DoubleButton", p.old5MinBtn, Rewarded(() => PowerUpsHandler._Instance.StartDoubleCoin())).gameObject;
         p.dollarSign = Obj("DollarSign", p.doubleBtn);
         p.doubleTimer = Obj("DoubleTimer", p.old5MinBtn, false);
         p.doubleTimerTxt = Text("Text", p.doubleTimer);
         p.newDoubleHolder = Obj("NewDoubleHolder", root);
         p.new5MinBtn = Obj("New5Min", p.newDoubleHolder);
-        p.newDoubleBtn = Button("DoubleButton", p.new5MinBtn, () => PowerUpsHandler._Instance.StartDoubleCoin()).gameObject;
+        p.newDoubleBtn = Button("DoubleButton", p.new5MinBtn, Rewarded(() => PowerUpsHandler._Instance.StartDoubleCoin())).gameObject;
         p.newDoubleTimer = Obj("DoubleTimer", p.new5MinBtn, false);
         p.newDoubleTimerTxt = Text("Text", p.newDoubleTimer);
 
@@ -345,12 +345,12 @@ public static class GameScenes
         clock.earningTxt = Text("Earning", w.timePanel);
         clock.okButton = Button("OkButton", w.timePanel, () => p.GetTimeMoney(false));
         clock.normalBtnTxt = Text("Text", clock.okButton.gameObject);
-        clock.rewardBtnTxt = Text("Text", Button("RewardButton", w.timePanel, () => p.GetTimeMoney(true)).gameObject);
-        clock.VIPBtnTxt = Text("Text", Button("VIPButton", w.timePanel, () => p.GetTimeMoney(true)).gameObject);
+        clock.rewardBtnTxt = Text("Text", Button("RewardButton", w.timePanel, Rewarded(() => p.GetTimeMoney(true))).gameObject);
+        clock.VIPBtnTxt = Text("Text", Button("VIPButton", w.timePanel, Rewarded(() => p.GetTimeMoney(true))).gameObject);
 
         w.timePanelNew = Window("TimePanelNew", root);
         w.timeNewEarningTxt = Text("Earning", w.timePanelNew);
-        w.timeNewRewardTxt = Text("Text", Button("RewardButton", w.timePanelNew, () => p.GetTimeMoneyNew(true)).gameObject);
+        w.timeNewRewardTxt = Text("Text", Button("RewardButton", w.timePanelNew, Rewarded(() => p.GetTimeMoneyNew(true))).gameObject);
         Button("CollectButton", w.timePanelNew, () => p.GetTimeMoneyNew(false));
         w.managerBtn = Button("ManagerButton", w.timePanelNew, w.ShowManagerPanel).gameObject;
 
@@ -367,18 +367,18 @@ public static class GameScenes
         pop.playTime = 0.4f;
         levelUp.oldButtons = Obj("OldButtons", w.levelUpPanel);
         levelUp.normalBtnTxt = Text("Text", Button("ClaimButton", levelUp.oldButtons, () => game.ClaimLevelUp(1)).gameObject);
-        levelUp.dblBtn = Button("DoubleButton", levelUp.oldButtons, () => game.ClaimLevelUp(2));
+        levelUp.dblBtn = Button("DoubleButton", levelUp.oldButtons, Rewarded(() => game.ClaimLevelUp(2)));
         levelUp.rewardBtnTxt = Text("Text", levelUp.dblBtn.gameObject);
         levelUp.shine = Obj("Shine", levelUp.dblBtn.gameObject);
         levelUp.newButtons = Obj("NewButtons", w.levelUpPanel);
-        levelUp.VIPBtnTxt = Text("Text", Button("VIPButton", levelUp.newButtons, () => game.ClaimLevelUp(2)).gameObject);
+        levelUp.VIPBtnTxt = Text("Text", Button("VIPButton", levelUp.newButtons, Rewarded(() => game.ClaimLevelUp(2))).gameObject);
 
         w.furryPanel = OfferWindow("FurryPanel", root, () => p.FurryMode(false), () => p.FurryMode(true), w.CloseFurryPanel);
         w.noReloadPanel = OfferWindow("NoReloadPanel", root, () => p.NoReload(false), () => p.NoReload(true), w.CloseNoReloadPanel);
         w.allShotPanel = OfferWindow("AllShotPanel", root, () => p.AllShot(false), () => p.AllShot(true), w.CloseAllShotPanel);
         w.nuclearPanel = OfferWindow("NuclearPanel", root, () => p.Nucleared(false), () => p.Nucleared(true), w.CloseNuclearPanel);
         w.giftPanel = Window("GiftPanel", root);
-        Button("TakeButton", w.giftPanel, p.GiveGift);
+        Button("TakeButton", w.giftPanel, Rewarded(p.GiveGift));
         Button("CloseButton", w.giftPanel, w.CloseGiftPanel);
 
         w.rvBonusPanel = Window("RVBonusPanel", root);
@@ -408,11 +408,17 @@ public static class GameScenes
         purchaser.notificationWindow = note;
     }
 
+    /// <summary>A rewarded choice: the reward is paid through AdvertisementManager once its video has given it.</summary>
+    static UnityEngine.Events.UnityAction Rewarded(Action reward)
+    {
+        return () => AdvertisementManager._Instance.ShowRewarded(reward);
+    }
+
     static GameObject OfferWindow(string name, GameObject root, UnityEngine.Events.UnityAction take, UnityEngine.Events.UnityAction takeDouble, UnityEngine.Events.UnityAction close)
     {
         GameObject panel = Window(name, root);
         Button("TakeButton", panel, take);
-        Button("DoubleButton", panel, takeDouble);
+        Button("DoubleButton", panel, Rewarded(() => takeDouble()));
         Button("CloseButton", panel, close);
         return panel;
     }

@@ -221,6 +221,7 @@ public class AdsManager
 
     void OnAdLoaded(string adUnitId, float height)
     {
+        ReadyUnit(adUnitId, BannersReadyUnits);
         if (BannerCallbacks != null)
             BannerCallbacks.BannerLoaded(adUnitId);
     }
@@ -383,11 +384,9 @@ public class AdsManager
         UnityEngine.Time.timeScale = 1F;
     }
 
-    /// <summary>
-    /// The unit stays in RVsReadyUnits here, so RequestRV skips it while it is still listed.
-    /// </summary>
     void OnRewardedVideoExpired(string adUnitId)
     {
+        UnreadyUnit(adUnitId, RVsReadyUnits);
         RequestRV(adUnitId);
     }
 

@@ -58,7 +58,43 @@ public class AdsAnalyticsTests
         Assert.Equal(1, Requests("ShowInterstitialAd test-interstitial-unit"));
         Assert.Equal(1, Requests("CreateBanner test-banner-unit"));
         Assert.Equal(1, Requests("ShowRewardedVideo test-rewarded-video-unit"));
+        Frames(0.2f);
+        Assert.Equal((1, 2, false), (GameMaster.interstitialCount, GameMaster.rvCount, PowerUpsHandler._Instance.inInterstitial));
+        Assert.Contains(FB.loggedEvents, e => e.logEvent == "Interstitial_shown");
+        Assert.Contains(FB.loggedEvents, e => e.logEvent == "Banners_shown");
+        // The banner is listed once loaded, so showing it again creates nothing.
+        cells[1].Find("TestButton").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(1, Requests("CreateBanner test-banner-unit"));
         Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void ARewardedChoicePaysWhenItsVideoGivesTheRewardAndNothingWithNoVideoReady()
+    {
+        Start();
+        const string W = "Canvas/Windows/";
+        Button levelUpDouble = Find(W + "LevelUpPanel/OldButtons/DoubleButton").GetComponent<Button>();
+        Find(W + "FurryPanel").SetActive(true);
+        Click(W + "FurryPanel/DoubleButton");
+        Assert.Equal(1f, GameController._Instance.furryPower);
+        Frames(0.2f); // shown, rewarded, closed, reloaded
+        Assert.Equal(0.15f, GameController._Instance.furryPower);
+        Assert.False(Active(W + "FurryPanel"));
+        Assert.Equal(1, GameMaster.rvCount);
+        Assert.Contains(FB.loggedEvents, e => e.logEvent == "RewardedVideo_shown");
+        Assert.True(levelUpDouble.interactable);
+
+        // With no connection the expired video's reload fails: nothing is paid and the window stays.
+        Environment.SetEnvironmentVariable("GAME_NETWORK", "none");
+        MoPubManager.OnRewardedVideoExpiredEvent("rewarded-video-unit");
+        Find(W + "GiftPanel").SetActive(true);
+        Click(W + "GiftPanel/TakeButton");
+        Frames(0.2f);
+        Assert.Equal("0", GameMaster.money);
+        Assert.True(Active(W + "GiftPanel"));
+        Assert.False(levelUpDouble.interactable);
+        Assert.Empty(EngineLoop.Exceptions);
+        Environment.SetEnvironmentVariable("GAME_NETWORK", null);
     }
 
     [Fact]
@@ -78,9 +114,9 @@ public class AdsAnalyticsTests
         MoPubManager.OnInterstitialExpiredEvent("i");
         Assert.False(ads.IsPlacementReady("i", AdType.INTERSTITIAL));
         Assert.Equal(3, Requests("RequestInterstitialAd i"));
-        // An expired rewarded video stays listed, so it is not requested again.
         MoPubManager.OnRewardedVideoExpiredEvent("r");
-        Assert.Equal(1, Requests("RequestRewardedVideo r"));
+        Assert.False(ads.IsPlacementReady("r", AdType.REWARDEDVIDEO));
+        Assert.Equal(2, Requests("RequestRewardedVideo r"));
     }
 
     [Fact]
@@ -146,6 +182,7 @@ public class AdsAnalyticsTests
         Assert.Equal("level_up", amplitude.Last().Key);
 
         Click("Canvas/PowerUps/DoubleHolder/Old5Min/DoubleButton");
+        Frames(0.1f);
         NotificationParams note = NotificationManager.scheduled.Single();
         Assert.Equal((1, NotificationIcon.Bell, TimeSpan.FromMinutes(5)), (note.Id, note.SmallIcon, note.Delay));
         Assert.Empty(EngineLoop.Exceptions);

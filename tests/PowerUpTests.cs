@@ -114,6 +114,7 @@ public class PowerUpTests
         LinesCalculator lines = LinesCalculator._Instance;
         Find(W + mode + "Panel").SetActive(true);
         Click(W + mode + "Panel/" + (twice ? "DoubleButton" : "TakeButton"));
+        Frames(0.1f); // the double one pays after its rewarded video
         Assert.False(Active(W + mode + "Panel"));
         Assert.True(mode switch
         {
@@ -148,6 +149,7 @@ public class PowerUpTests
         Start();
         Find(W + "GiftPanel").SetActive(true);
         Click(W + "GiftPanel/TakeButton");
+        Frames(0.1f);
         Assert.Equal("80", GameMaster.money); // level 1 reward: 80 / 2
         Assert.Equal("0", GameMaster.levelCounter);
         Assert.False(Active(W + "GiftPanel"));
@@ -162,6 +164,7 @@ public class PowerUpTests
         LineController line = Find(Gun + "LineController").GetComponent<LineController>();
         string Shown(int times) => "+" + GameController._Instance.GetNumber((line.earning * times).ToString());
         Click(X2 + "DoubleButton");
+        Frames(0.1f);
         Assert.Equal(2, LinesCalculator._Instance.coeficient);
         Assert.Equal(Shown(2), line.earningToShow);
         Assert.False(Active(X2 + "DoubleButton"));
@@ -269,6 +272,7 @@ public class PowerUpOfflineTests
         Assert.Equal(Number(offline * 3), Text(W + "TimePanel/RewardButton/Text"));
 
         Click(W + "TimePanel/RewardButton");
+        Frames(0.1f);
         Assert.False(Active(W + "TimePanel"));
         Assert.Equal(new BigInteger(100) + offline * 3, Money);
         Assert.Equal(Number(offline * 3), Text(W + "RVBonusPanel/Amount"));
@@ -319,6 +323,7 @@ public class PowerUpOfflineTests
         Assert.False(Active(W + "ManagerPanel"));
         Assert.False(Active(W + "TimePanelNew/ManagerButton"));
         Click(W + "TimePanelNew/RewardButton");
+        Frames(0.1f);
         Assert.Equal(new BigInteger(100) + capped * 4, Money);
         Assert.Equal(Number(capped * 3), Text(W + "RVBonusPanel/Amount"));
         Click(W + "RVBonusPanel/OkButton");

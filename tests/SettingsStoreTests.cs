@@ -142,6 +142,10 @@ public class SettingsStoreTests
         Assert.Equal(!freeTrial, PurchaseHandler._Instance.isSubscribed);
         Assert.Single(Purchaser._Instance.infos);
         Assert.True(GameMaster.manager);
+        // Members watch no video: a rewarded choice pays at once.
+        Find("Canvas/Windows/GiftPanel").SetActive(true);
+        Click("Canvas/Windows/GiftPanel/TakeButton");
+        Assert.Equal("80", GameMaster.money);
         Click("Canvas/VIPEntry/VIPButton");
         Assert.Equal(start, Text(Sub + "StartButton/Text"));
         Assert.Equal(detail, Text(Sub + "Detail"));

@@ -1,4 +1,4 @@
-// Stand-in for the MoPub Unity SDK (MoPubBase, MoPubAndroid, MoPubManager events) and AppLovin: a network that fills every request a frame later.
+// Stand-in for the MoPub Unity SDK (MoPubBase, MoPubAndroid, MoPubManager events) and AppLovin: a network that fills every request a frame later (none with no connection).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -64,23 +64,29 @@ public class MoPubAndroid : MoPubBase
             () => MoPubManager.OnAdFailedEvent?.Invoke(adUnitId, "NO_FILL"));
     }
 
-    // Fills a frame later, or fails while failNextLoads is above zero (each failure uses one).
+    // Fills a frame later, or fails while failNextLoads is above zero (each failure uses one). With no
+    // connection (GAME_NETWORK=none) the request fails when it times out, 5 seconds later.
     static void Load(string method, string unit, Action loadedEvent, Action failedEvent)
     {
         Note(method, unit);
-        PluginRunner.NextFrame(() =>
+        PluginRunner.Run(Answer(unit, loadedEvent, failedEvent));
+    }
+
+    static IEnumerator Answer(string unit, Action loadedEvent, Action failedEvent)
+    {
+        bool offline = Application.internetReachability == NetworkReachability.NotReachable;
+        yield return offline ? new WaitForSeconds(5) : null;
+        if (offline || failNextLoads > 0)
         {
-            if (failNextLoads > 0)
-            {
+            if (!offline)
                 failNextLoads--;
-                Debug.Log("MoPub: failed to load " + unit);
-                failedEvent();
-                return;
-            }
-            loaded.Add(unit);
-            Debug.Log("MoPub: loaded " + unit);
-            loadedEvent();
-        });
+            Debug.Log("MoPub: failed to load " + unit);
+            failedEvent();
+            yield break;
+        }
+        loaded.Add(unit);
+        Debug.Log("MoPub: loaded " + unit);
+        loadedEvent();
     }
 
     // A loaded interstitial plays through, a frame per step: shown, dismissed.
