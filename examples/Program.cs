@@ -45,7 +45,16 @@ public static class Program
             Console.WriteLine("interstitial: video " + inter.GetComponentInChildren<VideoPlayer>().url + ", mute button "
                 + inter.transform.Find("MuteButton").gameObject.activeSelf + ", close button " + inter.transform.Find("CloseButton").gameObject.activeSelf);
         using (var http = new HttpClient())
-            Console.WriteLine("server counts: " + http.GetStringAsync("http://" + server + "/stats").Result);
+        {
+            try
+            {
+                Console.WriteLine("server counts: " + http.GetStringAsync("http://" + server + "/stats").Result);
+            }
+            catch (AggregateException e) when (e.InnerException is HttpRequestException)
+            {
+                Console.WriteLine("server counts: the campaign server at " + server + " is not reachable");
+            }
+        }
 
         EngineLoop.SendApplicationQuit();
         Console.WriteLine("saved: " + CPSaveSystem.CPCachePath + "CPData.save");

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using belnoVex;
+using Newtonsoft.Json.Linq;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -68,6 +71,7 @@ public static class GameScenes
         gp.display_2_when_user_reaches_level = 5;
         gp.display_3_when_user_reaches_level = 8;
         gp.hours_frequency = 24;
+        ApplyRemoteConfig(ab, ab3, gp);
         Variant?.Invoke(ab, ab3, gp);
         managers.AddComponent<AdvertisementManager>();
         managers.AddComponent<VibrationManager>();
@@ -93,6 +97,26 @@ public static class GameScenes
         BuildCrossPromotion(canvas);
         game.flameParticle = Prefab("Flame", g => g.AddComponent<ParticleSystem>());
         game.linePrestiges = Prefab("LinePrestiges", g => { for (int i = 0; i < 3; i++) Obj("Star" + i, g); });
+    }
+
+    /// <summary>
+    /// The remote A/B configuration: the setting GAME_AB_CONFIG names a JSON file whose keys are public
+    /// fields of ABTest_Save, ABTest_3_Save and GPJSON. Without it the scene's values stay.
+    /// </summary>
+    static void ApplyRemoteConfig(params MonoBehaviour[] targets)
+    {
+        string path = Environment.GetEnvironmentVariable("GAME_AB_CONFIG");
+        if (string.IsNullOrEmpty(path))
+            return;
+        foreach (JProperty p in JObject.Parse(File.ReadAllText(path)).Properties())
+        {
+            MonoBehaviour target = targets.FirstOrDefault(t => t.GetType().GetField(p.Name, BindingFlags.Public | BindingFlags.Instance) != null);
+            FieldInfo field = target?.GetType().GetField(p.Name, BindingFlags.Public | BindingFlags.Instance);
+            if (field == null)
+                Console.WriteLine("GAME_AB_CONFIG: no parameter " + p.Name);
+            else
+                field.SetValue(target, p.Value.ToObject(field.FieldType));
+        }
     }
 
     static GameObject Prefab(string name, Action<GameObject> fill)
@@ -124,6 +148,7 @@ public static class GameScenes
         settings.levelTextNew = Text("Level", neu);
         settings.levelBarNew = Image("LevelBar", neu);
         settings.levelUpBtnNew = Button("LevelUpButton", neu, () => WindowManager._Instance.ShowLevelUpPanel());
+        settings.levelUpBtnNew.interactable = false; // as the old one is shown: until GameController's texts enable it
         return settings;
     }
 

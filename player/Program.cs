@@ -11,12 +11,15 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The start: loads scene 0, runs frames at about 30 a second and carries out typed commands,
-/// one per line: wait SECONDS, click PATH [X Y], press PATH, release PATH, key KEY, print PATH,
-/// focus false|true, quit.
+/// one per line: wait SECONDS, click PATH [X Y], press PATH, release PATH, key KEY, type PATH TEXT,
+/// print PATH, focus false|true, quit. While the app is away (focus false) no frames run.
 /// </summary>
 public static class Player
 {
     public const float FrameTime = 1f / 30f;
+
+    /// <summary>True between focus false and focus true: the device runs no frames for a backgrounded app.</summary>
+    static bool away;
 
     public static void Main()
     {
@@ -32,7 +35,10 @@ public static class Player
         Start();
         while (true)
         {
-            Frame();
+            if (away)
+                Thread.Sleep((int)(FrameTime * 1000));
+            else
+                Frame();
             if (!input.TryTake(out string command))
                 continue;
             Console.WriteLine("> " + command);
@@ -43,7 +49,9 @@ public static class Player
             }
             Run(command, seconds =>
             {
-                for (int i = 0; i < seconds / FrameTime; i++)
+                if (away)
+                    Thread.Sleep(TimeSpan.FromSeconds(seconds));
+                for (int i = 0; !away && i < seconds / FrameTime; i++)
                     Frame();
             });
         }
@@ -58,6 +66,7 @@ public static class Player
     /// <summary>Registers the scenes and loads the splash, as the device does at launch.</summary>
     public static void Start()
     {
+        away = false;
         GameScenes.Register();
         SceneManager.LoadScene(0);
         EngineLoop.SendApplicationFocus(true);
@@ -71,8 +80,23 @@ public static class Player
         EngineLoop.SendApplicationQuit();
     }
 
-    /// <summary>Carries out one typed command; wait runs frames through the given action.</summary>
+    /// <summary>
+    /// Carries out one typed command; wait runs frames through the given action. A wrong command
+    /// (no such object, not a gun, a bad number or key) prints why and changes nothing.
+    /// </summary>
     public static void Run(string command, Action<float> wait)
+    {
+        try
+        {
+            RunCommand(command, wait);
+        }
+        catch (Exception e) when (e is ArgumentException || e is FormatException || e is OverflowException)
+        {
+            Console.WriteLine(e.Message);
+        }
+    }
+
+    static void RunCommand(string command, Action<float> wait)
     {
         string[] parts = command.Trim().Split(' ', 2);
         string arg = parts.Length > 1 ? parts[1].Trim() : "";
@@ -85,19 +109,25 @@ public static class Player
                 Click(arg);
                 break;
             case "press":
-                GameScenes.Touchables[Find(arg)].press();
+                Touchable(arg).press();
                 break;
             case "release":
-                GameScenes.Touchables[Find(arg)].release();
+                Touchable(arg).release();
                 break;
             case "key":
                 Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+                break;
+            case "type":
+                string[] field = arg.Split(' ', 2);
+                InputField input = Find(field[0]).GetComponent<InputField>() ?? throw new ArgumentException(field[0] + " is not an input field");
+                input.text = field.Length > 1 ? field[1] : "";
                 break;
             case "print":
                 Print(Find(arg).transform, "");
                 break;
             case "focus":
                 bool focus = bool.Parse(arg);
+                away = !focus;
                 EngineLoop.SendApplicationFocus(focus);
                 EngineLoop.SendApplicationPause(!focus);
                 break;
@@ -120,6 +150,13 @@ public static class Player
                 return found.gameObject;
         }
         throw new ArgumentException("No object at " + path);
+    }
+
+    static (Action press, Action release) Touchable(string path)
+    {
+        if (GameScenes.Touchables.TryGetValue(Find(path), out var touch))
+            return touch;
+        throw new ArgumentException(path + " is not a gun");
     }
 
     /// <summary>Clicks a button, or a pointer-click handler at an optional screen point "PATH X Y".</summary>
@@ -153,9 +190,11 @@ public static class Player
         Button button = go.GetComponent<Button>();
         ParticleSystem particles = go.GetComponent<ParticleSystem>();
         Animator animator = go.GetComponent<Animator>();
+        Image image = go.GetComponent<Image>();
         Console.WriteLine(indent + go.name + (go.activeInHierarchy ? "" : " (inactive)") + (button != null && !button.interactable ? " (not interactable)" : "")
             + (particles != null && particles.playCount > 0 ? " (played " + particles.playCount + ")" : "")
             + (animator != null && animator.played.Count > 0 ? " (animated " + string.Join(", ", animator.played) + ")" : "")
+            + (image != null ? " (#" + ColorUtility.ToHtmlStringRGB(image.color) + (image.sprite != null ? ", sprite " + image.sprite.name : "") + ")" : "")
             + (text != null ? ": " + text : ""));
         foreach (Transform child in t)
             Print(child, indent + "  ");

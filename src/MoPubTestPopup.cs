@@ -27,6 +27,10 @@ public class MoPubTestPopup : MonoBehaviour
     void AddCells(string label, string[] units, AdType type)
     {
         foreach (string unit in units)
-            Instantiate(cellPrefab, content).SetAdUnitInfos(label + " " + unit, unit, type);
+        {
+            MoPubPopupCell cell = Instantiate(cellPrefab, content);
+            cell.name = unit;
+            cell.SetAdUnitInfos(label + " " + unit, unit, type);
+        }
     }
 }

@@ -32,4 +32,39 @@ public class BootTests
         Assert.Equal(2, GameMaster.gameLaunchCount);
         Assert.Empty(EngineLoop.Exceptions);
     }
+
+    [Fact]
+    public void TheStartAppliesTheRemoteAbFileAndAWrongCommandOnlyPrintsWhy()
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, "{\"OneUpgradeButton\": true, \"TEST_ON_OR_OFF\": true, \"hours_frequency\": 12}");
+        Environment.SetEnvironmentVariable("GAME_AB_CONFIG", file);
+        try
+        {
+            Harness.Start();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_AB_CONFIG", null);
+        }
+        Assert.True(ABTest_Save._Instance.OneUpgradeButton && ABTest_3_Save._Instance.TEST_ON_OR_OFF);
+        Assert.Equal(12, GPJSON._Instance.hours_frequency);
+        Assert.True(Harness.Active("Canvas/Lines/Line_Gun/UnlockHolder/UpgradeHolder"));
+
+        StringWriter output = new StringWriter();
+        TextWriter console = Console.Out;
+        Console.SetOut(output);
+        try
+        {
+            Player.Run("click Canvas/Nothing", null);
+            Player.Run("press Canvas/SettingsButton", null);
+            Player.Run("type Canvas/SettingsButton FF0000", null);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Assert.Equal(new[] { "No object at Canvas/Nothing", "Canvas/SettingsButton is not a gun", "Canvas/SettingsButton is not an input field" },
+            output.ToString().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries));
+    }
 }

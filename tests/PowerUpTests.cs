@@ -115,6 +115,7 @@ public class PowerUpTests
         Find(W + mode + "Panel").SetActive(true);
         Click(W + mode + "Panel/" + (twice ? "DoubleButton" : "TakeButton"));
         Frames(0.1f); // the double one pays after its rewarded video
+        Player.Run("press " + Gun + "LineController", null); // in All Shot a held gun fires the other rows too
         Assert.False(Active(W + mode + "Panel"));
         Assert.True(mode switch
         {
@@ -137,6 +138,7 @@ public class PowerUpTests
         Assert.Equal(1f, GameController._Instance.furryPower);
         Assert.True(lines.reload);
         Assert.False(lines.allShot);
+        Assert.DoesNotContain(lines.lines, l => l.lineControll.allShot);
         Assert.Equal(1, lines.nukeCoeficient);
         Assert.False(Active(PU + "RedScreen"));
         Assert.False(GameMaster.isFurry || GameMaster.isNoReload || GameMaster.isDoubleNoReload || GameMaster.isAllShot

@@ -20,7 +20,7 @@ public class SettingsStoreTests
     const string Gun = Row0 + "UnlockHolder/LineController";
     const string StorePage = "https://play.google.com/store/apps/details?id=com.example.gunidle&hl=en";
 
-    static void SetField(string name, string text) { Find(Settings + name).GetComponent<InputField>().text = text; }
+    static void SetField(string name, string text) { Player.Run("type " + Settings + name + " " + text, null); }
     static Color Colour(string path) { return Find(path).GetComponent<Image>().color; }
 
     /// <summary>Touches row 0's gun for two seconds; a touched shot asks for a heavy taptic.</summary>
@@ -56,6 +56,7 @@ public class SettingsStoreTests
 
         Click(Settings + "SwitchTopPanel");
         Assert.False(Active("Canvas/TopPanelOld"));
+        Assert.False(Find("Canvas/TopPanelNew/LevelUpButton").GetComponent<Button>().interactable);
         SetField("FirstColor", "FF8800");
         SetField("SecondColor", "0000FF");
         SetField("TopBarColor", "102030");

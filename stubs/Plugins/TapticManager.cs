@@ -1,5 +1,6 @@
-// Stand-in for the Taptic (haptic feedback) plug-in: no device here, so it records each call.
+// Stand-in for the Taptic (haptic feedback) plug-in: no device here, so it records and prints each call.
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace TapticPlugin
 {
@@ -11,11 +12,13 @@ namespace TapticPlugin
         public static void Impact(ImpactFeedback feedback)
         {
             calls.Add("Impact " + feedback);
+            Debug.Log("Taptic: impact " + feedback);
         }
 
         public static void Notification(NotificationFeedback feedback)
         {
             calls.Add("Notification " + feedback);
+            Debug.Log("Taptic: notification " + feedback);
         }
     }
 }

@@ -1,5 +1,6 @@
-// Stand-in for the Tenjin attribution SDK: getInstance returns a client that records its calls.
+// Stand-in for the Tenjin attribution SDK: getInstance returns a client that records and prints its calls.
 using System.Collections.Generic;
+using UnityEngine;
 
 public static class Tenjin
 {
@@ -9,6 +10,7 @@ public static class Tenjin
     public static BaseTenjin getInstance(string apiKey)
     {
         calls.Add("getInstance " + apiKey);
+        Debug.Log("Tenjin: instance for " + apiKey);
         return new BaseTenjin();
     }
 }
@@ -18,5 +20,6 @@ public class BaseTenjin
     public void Connect()
     {
         Tenjin.calls.Add("Connect");
+        Debug.Log("Tenjin: connect");
     }
 }
