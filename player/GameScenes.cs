@@ -110,8 +110,8 @@ public static class GameScenes
             return;
         foreach (JProperty p in JObject.Parse(File.ReadAllText(path)).Properties())
         {
-            MonoBehaviour target = targets.FirstOrDefault(t => t.GetType().GetField(p.Name, BindingFlags.Public | BindingFlags.Instance) != null);
-            FieldInfo field = target?.GetType().GetField(p.Name, BindingFlags.Public | BindingFlags.Instance);
+            var (target, field) = targets.Select(t => (t, t.GetType().GetField(p.Name, BindingFlags.Public | BindingFlags.Instance)))
+                .FirstOrDefault(m => m.Item2 != null);
             if (field == null)
                 Console.WriteLine("GAME_AB_CONFIG: no parameter " + p.Name);
             else
