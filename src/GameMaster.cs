@@ -71,7 +71,7 @@ public class GameMaster : MonoBehaviour {
         if (Application.internetReachability == NetworkReachability.NotReachable) {
             return status;
         }
-        return status;
+        return true;
     }
 
     void Awake() {
@@ -80,6 +80,7 @@ public class GameMaster : MonoBehaviour {
             _Instance = this;
         } else if (_Instance != this) {
             Destroy(gameObject);
+            return;
         }
 
         if (!IsFileExists()) {
@@ -195,8 +196,15 @@ public class GameMaster : MonoBehaviour {
         if (File.Exists(Application.persistentDataPath + fileName)) {
             BinaryFormatter bf = new BinaryFormatter();
             FileStream file = File.Open(Application.persistentDataPath + fileName, FileMode.Open);
-            PlayerData data = (PlayerData)bf.Deserialize(file);
-            file.Close();
+            PlayerData data;
+            try {
+                data = (PlayerData)bf.Deserialize(file);
+            } catch (Exception) {
+                // A corrupt save, or one of another format, is left for the next Save to replace.
+                return;
+            } finally {
+                file.Close();
+            }
 
             money = data.money;
             level = data.level;

@@ -321,7 +321,7 @@ public class LineManager : MonoBehaviour
     #region Set Earning
     public BigInteger GetEarningPerSec()
     {
-        earningPerSec = (lineControll.bulletCount * lineControll.bulletShootAtSameTimeCount) * lineControll.earning * customMulti / Mathf.CeilToInt(((lineControll.rateTime * lineControll.bulletCount) + lineControll.reloadTime));
+        earningPerSec = (lineControll.bulletCount * lineControll.bulletShootAtSameTimeCount) * lineControll.earning / Mathf.CeilToInt(((lineControll.rateTime * lineControll.bulletCount) + lineControll.reloadTime));
         return earningPerSec;
     }
 
@@ -914,7 +914,7 @@ public class LineManager : MonoBehaviour
         GetEarningPerSec();
         LinesCalculator._Instance.CheckEarningPerSec();
 
-        if (GameMaster.levelsInfo[lineNumber].rateLevel >= 100)
+        if (GameMaster.levelsInfo[lineNumber].earningLevel >= 100)
         {
             priceBtn.interactable = false;
             priceTxt.text = "MAX";

@@ -239,7 +239,7 @@ public class PowerUpsHandler : MonoBehaviour
 
             if (timeMoney > 0 && timeDifference.TotalMinutes >= 30)
             {
-                currentMinute = (float)timeDifference.TotalMinutes;
+                currentMinute = Mathf.Min((float)timeDifference.TotalMinutes, 600);
                 startTimeMoney = timeMoney;
                 WindowManager._Instance.ShowTimePanelNew();
             }
@@ -823,8 +823,8 @@ public class PowerUpsHandler : MonoBehaviour
         Go.to(doubleHolder.transform, .5f, new GoTweenConfig().anchoredPosition(new Vector2(-150,0), false).setEaseType(GoEaseType.SineOut));
         Go.to(newDoubleHolder.transform, .5f, new GoTweenConfig().anchoredPosition(new Vector2(0,-30), false).setEaseType(GoEaseType.SineOut));
 
-        TimeSpan reward = new TimeSpan(0,0,5,0);
-        // The expiry notification is scheduled for the same 5 minutes as the boost.
+        // The expiry notification is scheduled for what is left of the boost's 5 minutes.
+        TimeSpan reward = new TimeSpan(0,0,5,0) - (doubleCoin - GameMaster.doubleCoinTimer);
         GameController._Instance.ScheduleCustom(reward, 1, "X2 bonus has just expired! 🔥🧨", "Enjoy this reward again!");
     }
 
@@ -854,7 +854,7 @@ public class PowerUpsHandler : MonoBehaviour
         Go.to(doubleHolder.transform, .5f, new GoTweenConfig().anchoredPosition(new Vector2(-150,0), false).setEaseType(GoEaseType.SineOut));
         Go.to(newDoubleHolder.transform, .5f, new GoTweenConfig().anchoredPosition(new Vector2(0,-30), false).setEaseType(GoEaseType.SineOut));
 
-        TimeSpan reward = new TimeSpan(0,0,15,0);
+        TimeSpan reward = new TimeSpan(0,0,15,0) - (doubleCoin - GameMaster.doubleCoinTimer);
         GameController._Instance.ScheduleCustom(reward, 1, "X2 bonus has just expired! 🔥🧨", "Enjoy this reward again!");
     }
 

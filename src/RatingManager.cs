@@ -42,8 +42,7 @@ public class RatingManager : MonoBehaviour
         // Time.time counts seconds since startup, so this delay restarts on every launch.
         if (Time.time >= GPJSON._Instance.time_delay_before_rating_popup_can_appear)
         {
-            // Stage one only waits for the level; it does not record lastRateQuestion, so stage
-            // two measures from whatever value was stored before.
+            // Stage one records lastRateQuestion, so stage two waits hours_frequency after it.
             if(GameMaster.rateQuestionCount == 0)
             {
                 if(GameMaster.level >= GPJSON._Instance.display_1_when_user_reaches_level)
@@ -52,6 +51,7 @@ public class RatingManager : MonoBehaviour
                     rateUsTxt.text = "Do you like Gun Idle?";
                     rateUsNewTxt.text = "Do you like Gun Idle?";
                     GameMaster.rateQuestionCount++;
+                    GameMaster.lastRateQuestion = DateTime.Now;
                     GameMaster._Instance.Save();
                 }
             }

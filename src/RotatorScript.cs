@@ -29,8 +29,8 @@ public class RotatorScript : AnimationClass
         }
         else
         {
-            // In this branch the target angle does not add startRot, and z is forced to 0.
-            Go.to(transform, speed, new GoTweenConfig().localEulerAngles(new Vector3(0, 0, rotMeasure * bulletTouchCount), false).localPosition(new Vector3(posMeasure, startPos.y, 0), false).setIterations(iterationCount, GoLoopType.PingPong).setDelay(delay).setEaseType(ease));
+            // In this branch the gun also slides along x, with the position's z forced to 0.
+            Go.to(transform, speed, new GoTweenConfig().localEulerAngles(new Vector3(0, 0, startRot + (rotMeasure * bulletTouchCount)), false).localPosition(new Vector3(posMeasure, startPos.y, 0), false).setIterations(iterationCount, GoLoopType.PingPong).setDelay(delay).setEaseType(ease));
         }
     }
 }

@@ -118,8 +118,7 @@ public class SettingController : MonoBehaviour
     /// </summary>
     public void ChangeColor()
     {
-        // The parse result is ignored, so text that fails to parse still applies whatever colour c
-        // holds after the call.
+        // Text that fails to parse leaves the colour as it was.
         Color c = new Color();
         firstColor = "#" + first.text;
         secondColor = "#" + second.text;
@@ -128,15 +127,15 @@ public class SettingController : MonoBehaviour
 
         if (topPanelNew.activeInHierarchy)
         {
-            ColorUtility.TryParseHtmlString(topBarColor, out c);
-            topBGNew.color = c;
+            if (ColorUtility.TryParseHtmlString(topBarColor, out c))
+                topBGNew.color = c;
         }
         else
         {
-            ColorUtility.TryParseHtmlString(topBarColor, out c);
-            topBGOld.color = c;
-            ColorUtility.TryParseHtmlString(topBarMoneyColor, out c);
-            topBGMoneyOld.color = c;
+            if (ColorUtility.TryParseHtmlString(topBarColor, out c))
+                topBGOld.color = c;
+            if (ColorUtility.TryParseHtmlString(topBarMoneyColor, out c))
+                topBGMoneyOld.color = c;
         }
         // Lines alternate colours: even indexes take the first colour and odd indexes take the
         // second.
@@ -144,13 +143,13 @@ public class SettingController : MonoBehaviour
         {
             if (i % 2 == 0)
             {
-                ColorUtility.TryParseHtmlString(firstColor, out c);
-                LinesCalculator._Instance.lines[i].GetComponent<Image>().color = c;
+                if (ColorUtility.TryParseHtmlString(firstColor, out c))
+                    LinesCalculator._Instance.lines[i].GetComponent<Image>().color = c;
             }
             else
             {
-                ColorUtility.TryParseHtmlString(secondColor, out c);
-                LinesCalculator._Instance.lines[i].GetComponent<Image>().color = c;
+                if (ColorUtility.TryParseHtmlString(secondColor, out c))
+                    LinesCalculator._Instance.lines[i].GetComponent<Image>().color = c;
             }
         }
     }

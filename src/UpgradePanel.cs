@@ -140,9 +140,9 @@ public class UpgradePanel : MonoBehaviour
 
     public void UpgradePressed()
     {
-        // upgradeMoney was computed by the last SetNew for the same multiplier, so the charged
-        // amount matches the price shown on the button.
-        currentLM.UpgradeButton(upgradeMoney, GetMultiNumber());
+        // upgradeMoney and upgradeCount were computed by the last SetNew, so the charged amount and
+        // the levels bought match the price and level shown, even if money changed since.
+        currentLM.UpgradeButton(upgradeMoney, upgradeCount);
         // The "max affordable" count changes after buying, so the selection drops back to x1 and
         // the panel is refreshed through SetByMulti.
         if(multiModel == 3)
@@ -158,6 +158,7 @@ public class UpgradePanel : MonoBehaviour
     }
 
     BigInteger upgradeMoney = new BigInteger("0",10);
+    int upgradeCount = 1;
     public void SetOld(LineManager _clm)
     {
         oldPanel.SetActive(true);
@@ -247,6 +248,7 @@ public class UpgradePanel : MonoBehaviour
             upgradeBtnNew.GetComponent<RectTransform>().anchoredPosition = new Vector2(277.38f, -55.45f);
         }
         newPanel.SetActive(true);
+        upgradeCount = GetMultiNumber();
 
         float value = 0f;
 

@@ -34,6 +34,25 @@ public class BootTests
     }
 
     [Fact]
+    public void ACorruptSaveStartsAFreshGameAndASecondGameMasterLeavesLiveProgress()
+    {
+        string data = Directory.CreateTempSubdirectory("game-test-").FullName;
+        File.WriteAllText(Path.Combine(data, "idleGun.dat"), "not a save");
+        Harness.Start(dataPath: data);
+        Assert.Equal(new[] { 0 }, GameMaster.levelsInfo.Keys);
+        Assert.Empty(EngineLoop.Exceptions);
+
+        GameMaster._Instance.Save();
+        Harness.Earn(50);
+        GameObject second = new GameObject("GameMaster");
+        second.AddComponent<GameMaster>();
+        Harness.Frames(0.1f);
+        Assert.True(second == null);
+        Assert.Equal("50", GameMaster.money);
+        Assert.Equal(1, GameMaster.gameLaunchCount);
+    }
+
+    [Fact]
     public void TheStartAppliesTheRemoteAbFileAndAWrongCommandOnlyPrintsWhy()
     {
         string file = Path.GetTempFileName();

@@ -138,6 +138,15 @@ public class PlayTests
         Assert.Equal(11, GameMaster.levelsInfo[0].earningLevel);
         Assert.Equal(new BigInteger(100000) - price, Money);
 
+        // Max buys the levels and charges the price it showed, though money grew since.
+        Click(Panel + "NewPanel/Multi/Max");
+        int levels = Line(0).GetMultiRatePriceMax();
+        BigInteger maxPrice = Line(0).GetMultiRatePrice(levels);
+        Earn(10000000);
+        Click(Panel + "NewPanel/UpgradeButton");
+        Assert.Equal(11 + levels, GameMaster.levelsInfo[0].rateLevel);
+        Assert.Equal(new BigInteger(10100000) - price - maxPrice, Money);
+
         Click(Panel + "NewPanel/XButton");
         Assert.False(Active("Canvas/Windows/UpgradePanel"));
         Assert.Equal(Find(Gun).transform, gun.parent);
@@ -179,7 +188,7 @@ public class PlayTests
         Assert.Equal(new BigInteger(0), Money);
         Assert.True(Active(Row1 + "UnlockHolder"));
         Assert.False(Active(Row1 + "LockHolder"));
-        Assert.Equal("$303/s", Text("Canvas/TopPanelOld/PerSec"));
+        Assert.Equal("$103/s", Text("Canvas/TopPanelOld/PerSec"));
         Assert.Empty(EngineLoop.Exceptions);
     }
 

@@ -29,8 +29,8 @@ public class RowsTests
         GameMaster.levelsInfo.Add(1, new LineClass());
         GameMaster.prestigeLevel[1] = 1;
         Restart();
-        // Row 1 (x3 row): 6 bullets of $150 x 3 over 9 s, plus row 0.
-        Assert.Equal("$303/s", Text("Canvas/TopPanelOld/PerSec"));
+        // Row 1 (x3 row): 6 bullets of $50 x 3 over 9 s, plus row 0; the x3 counts once.
+        Assert.Equal("$103/s", Text("Canvas/TopPanelOld/PerSec"));
         Assert.Equal(new Vector2(0, -257), Find("Canvas/Lines").GetComponent<RectTransform>().anchoredPosition);
         Assert.Empty(EngineLoop.Exceptions);
     }
