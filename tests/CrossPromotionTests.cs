@@ -56,6 +56,7 @@ public class CrossPromotionTests : IDisposable
             changeCampaigns(campaigns);
             dir = Directory.CreateDirectory(Path.Combine(dataPath, "server")).FullName;
             File.WriteAllText(Path.Combine(dir, "campaigns.json"), campaigns.ToJsonString());
+            Directory.CreateSymbolicLink(Path.Combine(dir, "assets"), Path.Combine(ShippedData, "assets"));
         }
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
@@ -102,6 +103,8 @@ public class CrossPromotionTests : IDisposable
         Assert.True(KitScene.StepUntil(() => Time.time >= closeShown && server.Counts.Keys.Count(k => k.StartsWith("impression/")) == 3));
         Assert.Equal(new[] { 1, 1, 1 }, new[] { "101/app_start", "102/homescreen", "103/game_end" }.Select(k => server.Count("impression/" + k)));
         Assert.True(inter.transform.Find("MuteButton").gameObject.activeSelf);
+        inter.transform.Find("MuteButton").GetComponent<Button>().onClick.Invoke();
+        Assert.True(inter.GetComponentInChildren<VideoPlayer>().GetDirectAudioMute(0));
         Button close = inter.transform.Find("CloseButton").GetComponent<Button>();
         Assert.True(close.gameObject.activeSelf);
         close.onClick.Invoke();
@@ -119,7 +122,8 @@ public class CrossPromotionTests : IDisposable
     [Theory]
     [InlineData(1, true)]  // within cache_duration (6 h): the saved campaign answers at once, nothing is requested
     [InlineData(7, false)] // past it: the campaign is downloaded again
-    public void SaveIsUsedOnNextStart_CampaignReusedOnlyWithinCacheDuration(int savedHoursAgo, bool reused)
+    [InlineData(1, false, true)] // a saved campaign that no longer reads is downloaded again
+    public void SaveIsUsedOnNextStart_CampaignReusedOnlyWithinCacheDuration(int savedHoursAgo, bool reused, bool unreadable = false)
     {
         StartServer();
         KitScene first = StartKit(REQUEST_SERVER.PREPROD);
@@ -128,6 +132,8 @@ public class CrossPromotionTests : IDisposable
         EngineLoop.SendApplicationQuit();
         JObject save = JObject.Parse(File.ReadAllText(SaveFile));
         save["LastJSONSavedDate"] = CPDateHandler.StringFromDate(DateTime.UtcNow.AddHours(-savedHoursAgo));
+        if (unreadable)
+            save["LastJSON"] = "{\"results\": {}}";
         File.WriteAllText(SaveFile, save.ToString());
 
         KitScene next = StartKit(REQUEST_SERVER.PREPROD);
@@ -147,6 +153,10 @@ public class CrossPromotionTests : IDisposable
     [InlineData("ads not a list")]
     [InlineData("no results")]
     [InlineData("unknown game")]
+    [InlineData("not JSON")]
+    [InlineData("no version_min")]
+    [InlineData("ad without media")]
+    [InlineData("placement without click link")]
     public void MalformedCampaignIsRejected(string broken)
     {
         StartServer(c =>
@@ -154,6 +164,10 @@ public class CrossPromotionTests : IDisposable
             JsonNode results = c["1234"]["results"];
             switch (broken)
             {
+                case "not JSON": c["1234"] = "{"; break;
+                case "no version_min": results.AsObject().Remove("version_min"); break;
+                case "ad without media": results["ads"][1].AsObject().Remove("media"); break;
+                case "placement without click link": results["ads"][0]["placement"]["app_start"].AsObject().Remove("click_link"); break;
                 case "ad field of the wrong type": results["ads"][1]["capping"] = "5"; break;
                 case "campaign needs a newer kit": results["version_min"] = CrossPromotionKit.KitVersion + 1; break;
                 case "ads not a list": results["ads"] = "none"; break;
@@ -167,6 +181,38 @@ public class CrossPromotionTests : IDisposable
         Assert.DoesNotContain(server.Counts.Keys, k => k.StartsWith("asset"));
         EngineLoop.SendApplicationQuit();
         Assert.False(File.Exists(SaveFile));
+    }
+
+    [Fact]
+    public void KitWithoutCallbacksLoads_SkippingAnAdWithoutVersionMin_AndTakingAnAssetWithoutLastModified()
+    {
+        StartServer(c =>
+        {
+            JsonNode ads = c["1234"]["results"]["ads"];
+            ads[0].AsObject().Remove("version_min");
+            ads[1]["media"]["asset_url"] = "https://crosspromotion.example/track/asset/native.png"; // answered with no Last-Modified
+        });
+        EngineLoop.Reset();
+        KitScene scene = KitScene.Build();
+        scene.Kit.InitializeCrossPromo(null, REQUEST_SERVER.PROD, 1234);
+        Assert.True(KitScene.StepUntil(() => scene.Ads.GetSelectedAdForFormat(CPAdFormat.native) != null));
+        Assert.Equal(new[] { 102, 103 }, scene.Ads.Campaign.Ads.Select(a => a.Id));
+        scene.Kit.AskCreative(CPStandardPlacements.AppStart, CPAdFormat.interstitial);
+        Assert.Empty(EngineLoop.Exceptions);
+    }
+
+    [Fact]
+    public void AShownAdWithNoEligibleReplacementStaysSelected()
+    {
+        // The campaign now caps the saved native selection at zero displays, so no ad can replace it.
+        StartServer(c => c["1234"]["results"]["ads"][1]["capping"] = 0);
+        CPSaveSystem.CacheDirectory();
+        File.WriteAllText(SaveFile, "{\"AdsDisplayNumbers\": {}, \"AdsFirstDisplayCycle\": {}, \"AssetLastModified\": {}, \"SelectedAdsForFormat\": {\"native\": 102}}");
+        KitScene scene = StartKit();
+        Assert.True(KitScene.StepUntil(() => scene.Events.Contains("NativeAdReady")));
+        scene.Kit.AskCreative(CPStandardPlacements.Homescreen, CPAdFormat.native);
+        Assert.Equal("Pixel Farm", scene.NativeAsset.AppName);
+        Assert.Equal(102, scene.Ads.SelectedAds["native"]);
     }
 
     static CPAd Ad(int id, int priority, int capping = 3, int shown = 0, CPAdFormat format = CPAdFormat.native, double firstShownHoursAgo = 0)

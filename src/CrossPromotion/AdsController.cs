@@ -90,10 +90,14 @@ namespace CrossPromotion
             videoPlayer.Prepare();
 
             // Preparation is asynchronous, so this polls once per frame until the texture exists.
-            // A destroyed player also ends the wait.
+            // A destroyed player also ends the wait, and the coroutine.
             while (videoPlayer != null && !videoPlayer.isPrepared)
             {
                 yield return null;
+            }
+            if (videoPlayer == null)
+            {
+                yield break;
             }
 
             // The callback runs after preparation ends, before the texture is shown and playback

@@ -232,8 +232,12 @@ namespace CrossPromotion
 		public void ReplaceAdForFormat(CPConfigManager instance, CPAdFormat format)
 		{
 			CPAd ad = instance.SelectAdByPriority(Campaign.Ads, format);
-			SelectedAds[GetStringFromFormat(format)] = ad.Id;
-			Callbacks.AdSelected(ad);
+			// With no eligible ad left, the current selection stays.
+			if (ad != null)
+			{
+				SelectedAds[GetStringFromFormat(format)] = ad.Id;
+				Callbacks.AdSelected(ad);
+			}
 		}
 
 		/// <summary>
@@ -307,6 +311,7 @@ namespace CrossPromotion
 			{
 				CPLog.Log("Event successfully tracked", CPLog.LogLevel.INFO);
 			}
+			www.Dispose();
 		}
 	}
 }

@@ -132,7 +132,7 @@ namespace CrossPromotion
 
 		private int RandomIndexForRange(int range)
 		{
-			return (int)(UnityEngine.Random.Range(0f, (float)range));
+			return UnityEngine.Random.Range(0, range);
 		}
 
 		private bool JSONNeedsRefresh(string JSONDate, int cacheDuration)

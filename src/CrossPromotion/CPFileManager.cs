@@ -107,9 +107,11 @@ namespace CrossPromotion
 			if (request.error == null || request.error.Equals(""))
 			{
 				HandleRequestSuccess(infos, filePath, request);
+				request.Dispose();
 			}
 			else
 			{
+				request.Dispose();
 				CPLog.LogWarning("Download request failed, will try again in " + (infos.Attempts * 2) + " seconds");
 				infos.Attempts++;
 				yield return new WaitForSeconds(infos.Attempts * 2);
@@ -124,7 +126,10 @@ namespace CrossPromotion
 			// stay. The callback receives the path on both branches.
 			if(request.responseCode != 304) // 304 is not modified : we don't need to update file
 			{
-				SetAssetLastDLDate(infos.AssetUrl, request.GetResponseHeaders()["Last-Modified"]);
+				// Without Last-Modified no date is kept, and the next request asks for the whole file.
+				string lastModified;
+				request.GetResponseHeaders().TryGetValue("Last-Modified", out lastModified);
+				SetAssetLastDLDate(infos.AssetUrl, lastModified);
 				CacheData(filePath, request.downloadHandler.data);
 			}
 			else
@@ -149,7 +154,7 @@ namespace CrossPromotion
 			// follow at most one redirect.
 			request.SetRequestHeader("If-Modified-Since", infos.LastDownload);
 			request.redirectLimit = 1;
-			request.disposeDownloadHandlerOnDispose = false;
+			request.disposeDownloadHandlerOnDispose = true;
 			request.chunkedTransfer = true;
 
 			return request;

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace CrossPromotion
@@ -128,10 +129,18 @@ namespace CrossPromotion
 
             else
             {
-                // Parse errors are not caught here, so malformed text throws inside the coroutine
-                // instead of raising the failure callback.
-                ParseDownloaded(request.downloadHandler.text);
+                // Text that is no JSON object is a format failure too.
+                try
+                {
+                    ParseDownloaded(request.downloadHandler.text);
+                }
+                catch (JsonReaderException)
+                {
+                    CPLog.LogError("Failed to parse JSON, incorrect format");
+                    Callbacks.JSONFailedLoading();
+                }
             }
+            request.Dispose();
         }
 
         private void JSONRefresh(CPConfigManager instance)
@@ -154,13 +163,13 @@ namespace CrossPromotion
                 if (storedJSON != null)
                 {
                     // A stored JSON that no longer matches the expected format gives null here,
-                    // and reading Cache_Duration on the next line then throws.
+                    // and is then downloaded again.
                     CPJSON storedJSONContent = LoadJSON(storedJSON);
 
                     // The cache is reused only when it has not expired, was fetched for the same
                     // AppId, and for the same server. Enum.Parse throws if the saved environment
                     // string is not a REQUEST_SERVER name.
-                    if (!instance.CheckJSONRefresh(CPSaveSystem.savedData.LastJSONSavedDate, storedJSONContent.Cache_Duration) && CPSaveSystem.savedData.JSONAppId == AppId &&
+                    if (storedJSONContent != null && !instance.CheckJSONRefresh(CPSaveSystem.savedData.LastJSONSavedDate, storedJSONContent.Cache_Duration) && CPSaveSystem.savedData.JSONAppId == AppId &&
                         (REQUEST_SERVER)System.Enum.Parse(typeof(REQUEST_SERVER), CPSaveSystem.savedData.JSONEnvironment) == Server)
                     {
                         CPLog.Log("Cached JSON will be used", CPLog.LogLevel.INFO);
@@ -219,15 +228,15 @@ namespace CrossPromotion
 
         private CPJSON TranslateJSON(JObject source)
         {
-            // The whole payload sits under "results"; a missing or empty object is a format
-            // failure.
-            if (source[Results] != null && source[Results].HasValues)
+            // The whole payload sits under "results"; a missing, empty or non-object value is a
+            // format failure.
+            if (TypeMatched(source[Results], JTokenType.Object) && source[Results].HasValues)
             {
                 JObject results = (JObject)source[Results];
 
-                // If version_min is missing, indexing gives null and .Type throws instead of
-                // failing cleanly. A campaign that needs a newer kit is rejected as a whole.
-                if (results[MinimumVersion].Type == JTokenType.Integer && results[MinimumVersion].Value<int>() <= CrossPromotionKit.KitVersion)
+                // A missing version_min fails cleanly. A campaign that needs a newer kit is
+                // rejected as a whole.
+                if (TypeMatched(results[MinimumVersion], JTokenType.Integer) && results[MinimumVersion].Value<int>() <= CrossPromotionKit.KitVersion)
                 {
                     CPLog.Log("JSON Minimum version matched for : " + results[MinimumVersion].Value<int>() + " parsing json now.", CPLog.LogLevel.INFO);
 
@@ -269,7 +278,7 @@ namespace CrossPromotion
             {
                 // Ads that need a newer kit are skipped without error, so an older kit sees a
                 // subset. An ad that has no version_min is skipped here.
-                if (source_ads[i][MinimumVersion].Type == JTokenType.Integer && source_ads[i][MinimumVersion].Value<int>() <= CrossPromotionKit.KitVersion)
+                if (TypeMatched(source_ads[i][MinimumVersion], JTokenType.Integer) && source_ads[i][MinimumVersion].Value<int>() <= CrossPromotionKit.KitVersion)
                 {
                     CPJSONAd ad = TranslateAd(source_ads[i]);
 
@@ -302,8 +311,11 @@ namespace CrossPromotion
 
             foreach (string key in placements.Keys)
             {
-                // Each placement must have both link keys; a missing one throws
-                // KeyNotFoundException instead of returning null.
+                // Each placement must have both link keys; a missing one makes the ad malformed.
+                if (!placements[key].ContainsKey(ImpressionLink) || !placements[key].ContainsKey(ClickLink))
+                {
+                    return null;
+                }
                 _placements.Add(key, new CPJSONAdPlacement(placements[key][ImpressionLink], placements[key][ClickLink]));
             }
 
@@ -376,9 +388,7 @@ namespace CrossPromotion
         }
 
         /// <summary>
-        /// Returns true when the token is missing or has another type; only a token of the right
-        /// type that does not convert fails. Callers that need presence must check for it
-        /// separately.
+        /// Returns false when the token is missing, has another type, or does not convert.
         /// </summary>
         private bool CheckDictObject<T, Y>(JToken element, JTokenType type)
         {
@@ -396,7 +406,7 @@ namespace CrossPromotion
                 }
             }
 
-            return true;
+            return TypeMatched(element, type);
         }
     }
 }

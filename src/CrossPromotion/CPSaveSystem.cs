@@ -57,11 +57,12 @@ namespace CrossPromotion
             // The directory must exist before the FileStream opens the file.
             CacheDirectory();
 
+            // Built before the file is opened, so a save that fails here leaves the last one whole.
+            CPSaveData savedData = CreateSave(adsInstance, fileInstance,jsonInstance, appId, appEnvironment, udid);
+
             // FileMode.Create truncates any previous save, so each save replaces the whole file.
             FileStream fileStream = new FileStream(CPCachePath + "CPData.save", FileMode.Create);
             StreamWriter writer = new StreamWriter(fileStream);
-
-            CPSaveData savedData = CreateSave(adsInstance, fileInstance,jsonInstance, appId, appEnvironment, udid);
 
             writer.Write(JsonConvert.SerializeObject(savedData));
             writer.Close();

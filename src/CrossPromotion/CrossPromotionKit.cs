@@ -135,15 +135,15 @@ namespace CrossPromotion
             switch (ad.Format)
             {
                 case CPAdFormat.interstitial:
-                    Callbacks.InterstitialReady();
+                    Callbacks?.InterstitialReady();
                     break;
 
                 case CPAdFormat.native:
-                    Callbacks.NativeAdReady();
+                    Callbacks?.NativeAdReady();
                     break;
 
                 case CPAdFormat.square:
-                    Callbacks.SquareVideoReady();
+                    Callbacks?.SquareVideoReady();
                     break;
             }
         }
@@ -157,7 +157,7 @@ namespace CrossPromotion
             switch (ad.Format)
             {
                 case CPAdFormat.interstitial:
-                    Callbacks.InterstitialShown();
+                    Callbacks?.InterstitialShown();
                     break;
 
                 default:
@@ -184,17 +184,17 @@ namespace CrossPromotion
         static void SquareDisplay(CPDisplayAsset asset, string placement, bool success, CrossPromotionKit instance)
         {
             if (success)
-                instance.Callbacks.SquareVideoReceived(asset);
+                instance.Callbacks?.SquareVideoReceived(asset);
             else
-                instance.Callbacks.SquareVideoFailed(placement);
+                instance.Callbacks?.SquareVideoFailed(placement);
         }
 
         static void NativeDisplay(CPDisplayAsset asset, string placement, bool success, CrossPromotionKit instance)
         {
             if (success)
-                instance.Callbacks.NativeAdReceived(asset);
+                instance.Callbacks?.NativeAdReceived(asset);
             else
-                instance.Callbacks.NativeAdFailed(placement);
+                instance.Callbacks?.NativeAdFailed(placement);
         }
 
         /// <summary>
@@ -204,13 +204,13 @@ namespace CrossPromotion
         {
             if (success)
             {
-                instance.Callbacks.InterstitialStart();
+                instance.Callbacks?.InterstitialStart();
                 instance.ShowInterstitial(asset);
 
             }
             else
             {
-                instance.Callbacks.InterstitialFailed(placement);
+                instance.Callbacks?.InterstitialFailed(placement);
 
             }
         }
@@ -256,8 +256,8 @@ namespace CrossPromotion
         public void InitializeCrossPromo(IPublicCallbacks callback = null, REQUEST_SERVER server = REQUEST_SERVER.UNDEFINED, int appId = -1)
         {
             InternalInit(server, appId);
-            // Assigned before SetAppId. The JSON and ad callbacks below call Callbacks without a
-            // null check.
+            // Assigned before SetAppId. Without a callback the kit still loads, and tells the game
+            // nothing.
             Callbacks = callback;
 
             if (AppId > -1)
@@ -350,7 +350,7 @@ namespace CrossPromotion
         void ICPJSONCallbacks.JSONFailedLoading()
         {
             CPLog.LogError("JSON Failed loading, try to init the Kit again.");
-            Callbacks.CPKitFailedInitialized();
+            Callbacks?.CPKitFailedInitialized();
         }
         /// <summary>
         /// The order matters. The campaign is rebuilt from the new JSON, capping is checked on its
@@ -361,7 +361,7 @@ namespace CrossPromotion
             ads.RefreshCampaign(json);
             config.CheckCapping(ads.Campaign.Ads, ads.Campaign.CappingDuration);
             ads.LoadAds( config);
-            Callbacks.CPKitInitialized();
+            Callbacks?.CPKitInitialized();
 
         }
 

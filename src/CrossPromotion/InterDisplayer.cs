@@ -75,9 +75,9 @@ namespace CrossPromotion
 
 		void ManageSound()
 		{
-			bool mute = !soundEnabled;
+			bool mute = soundEnabled;
 			videoPlayer.SetDirectAudioMute(0, mute);
-			soundEnabled = mute;
+			soundEnabled = !mute;
 			string status = soundEnabled ? "enabled" : "disabled";
 			CPLog.Log("Inter Sound " + status.ToString(), CPLog.LogLevel.INFO);
 		}

@@ -46,7 +46,7 @@ namespace UnityEngine.Networking
         public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, "GET", null, new DownloadHandlerTexture());
     }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         /// <summary>
         /// The host setting, like a hosts file: with CAMPAIGN_SERVER=127.0.0.1:PORT these fixed host names
@@ -89,6 +89,9 @@ namespace UnityEngine.Networking
 
         /// <summary>Null until a response arrived, as in Unity.</summary>
         public Dictionary<string, string> GetResponseHeaders() => responseHeaders;
+
+        /// <summary>Nothing native to release here.</summary>
+        public void Dispose() { }
 
         public UnityWebRequestAsyncOperation SendWebRequest() => new UnityWebRequestAsyncOperation(Task.Run(Transfer));
 

@@ -244,9 +244,11 @@ namespace UnityEngine.Video
         }
 
         public void Stop() { isPlaying = false; }
-        // There is no sound here, so the audio settings are accepted and dropped.
+        // There is no sound here, so the audio settings are accepted and dropped; only the mute is kept.
         public void EnableAudioTrack(ushort trackIndex, bool enabled) { }
         public void SetTargetAudioSource(ushort trackIndex, AudioSource source) { }
-        public void SetDirectAudioMute(ushort trackIndex, bool mute) { }
+        private bool directAudioMute;
+        public void SetDirectAudioMute(ushort trackIndex, bool mute) { directAudioMute = mute; }
+        public bool GetDirectAudioMute(ushort trackIndex) { return directAudioMute; }
     }
 }
