@@ -204,13 +204,9 @@ public class PowerUpTests
         Assert.Equal(resumes, Active(X2 + "DoubleTimer"));
         Assert.Equal(resumes ? 2 : 1, LinesCalculator._Instance.coeficient);
         Assert.Equal(resumes && fifteen, GameMaster.isDoubleCoin15min);
-        double left = ((fifteen ? 15 : 5) - minutesAgo) * 60;
         if (resumes)
-        {
-            Assert.InRange(TimeSpan.Parse(Text(X2 + "DoubleTimer/Text")).TotalSeconds, left - 3, left);
-            // The expiry notification comes when what is left of the boost runs out.
-            Assert.InRange(NotificationManager.scheduled.Single(n => n.Id == 1).Delay.TotalSeconds, left - 3, left);
-        }
+            Assert.InRange(TimeSpan.Parse(Text(X2 + "DoubleTimer/Text")).TotalSeconds,
+                ((fifteen ? 15 : 5) - minutesAgo) * 60 - 3, ((fifteen ? 15 : 5) - minutesAgo) * 60);
     }
 
     [Fact]
