@@ -1,4 +1,9 @@
-using UnityEngine;public class GalanScript : AnimationClass{ public GoEaseType ease = GoEaseType.BackIn; public int iterationCount = 1;
+using UnityEngine;
+
+public class GalanScript : AnimationClass
+{
+	public GoEaseType ease = GoEaseType.BackIn;
+	public int iterationCount = 1;
 	public Vector2 startPos, endPos;
 	public float delay, speed;
 	/// <summary>
