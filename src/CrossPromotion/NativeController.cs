@@ -55,7 +55,7 @@ namespace CrossPromotion
 
 			Texture2D texture = new Texture2D(0, 0);
 			texture.LoadImage(System.IO.File.ReadAllBytes(path));
-			nativeImg.sprite = Sprite.Create(texture, new Rect(0f, 0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
+			nativeImg.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 		}
 	}
 }

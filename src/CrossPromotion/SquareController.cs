@@ -81,7 +81,7 @@ namespace CrossPromotion
 				version = "B";
 			}
 
-			Sprite maskSprite = (Sprite)Resources.Load<Sprite>("Sprites/square/mask_square_video_" + version);
+			Sprite maskSprite = Resources.Load<Sprite>("Sprites/square/mask_square_video_" + version);
 			Texture maskTexture = (Texture)Resources.Load<Texture>("Sprites/square/mask_square_video_" + version);
 			videoZone.GetComponent<Image>().sprite = maskSprite;
 			videoPlayer.GetComponent<RawImage>().texture = maskTexture;
