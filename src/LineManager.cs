@@ -274,9 +274,7 @@ public class LineManager : MonoBehaviour
                 unlockPrice = new BigInteger(800000);
                 break;
             default:
-                int cnt = 0;
-                cnt = lineNumber - 4;
-                unlockPrice = new BigInteger(10325000) * Pow(10, cnt);
+                unlockPrice = new BigInteger(10325000) * Pow(10, lineNumber - 4);
                 break;
         }
     }
@@ -338,8 +336,7 @@ public class LineManager : MonoBehaviour
             
             if (i == 0)
             {
-                BigInteger pow = new BigInteger();
-                pow = Pow(10, lineNumber);
+                BigInteger pow = Pow(10, lineNumber);
                 eachLevelMultiLevelIncrese = rateBase *pow;                
             }
             else
@@ -371,8 +368,7 @@ public class LineManager : MonoBehaviour
     public BigInteger CheckForReloadPrice(int level, bool set = true)
     {
         BigInteger eachLevelIncrese = new BigInteger("50" , 10);
-        BigInteger pow = new BigInteger();
-        pow = Pow(10, lineNumber);
+        BigInteger pow = Pow(10, lineNumber);
         eachLevelIncrese = eachLevelIncrese * pow;
 
         BigInteger eachLevelMultiLevelIncrese = reloadBase *pow;
@@ -406,8 +402,7 @@ public class LineManager : MonoBehaviour
     public BigInteger CheckForEarningPrice(int level, bool set = true)
     {
         BigInteger eachLevelIncrese = new BigInteger("100", 10);
-        BigInteger pow = new BigInteger();
-        pow = Pow(10, lineNumber);
+        BigInteger pow = Pow(10, lineNumber);
         eachLevelIncrese = eachLevelIncrese * pow;
 
         BigInteger eachLevelMultiLevelIncrese = priceBase *pow;
@@ -604,9 +599,9 @@ public class LineManager : MonoBehaviour
 
     public void RateTimeValue()
     {
-        float tmpRateTwimeSteps = (rateMax - rateMin) / 100;
-        tmpRateTwimeSteps = rateMax - (tmpRateTwimeSteps * (GameMaster.levelsInfo[lineNumber].rateLevel - 1));
-        lineControll.rateTime = tmpRateTwimeSteps;
+        float tmpRateTimeSteps = (rateMax - rateMin) / 100;
+        tmpRateTimeSteps = rateMax - (tmpRateTimeSteps * (GameMaster.levelsInfo[lineNumber].rateLevel - 1));
+        lineControll.rateTime = tmpRateTimeSteps;
 
         if (GameMaster.levelsInfo[lineNumber].rateLevel == 1)
         {
@@ -639,9 +634,9 @@ public class LineManager : MonoBehaviour
 
     public void ReloadTimeValue()
     {
-        float tmpReloadTwimeSteps = (reloadMax - reloadMin) / 100;
-        tmpReloadTwimeSteps = reloadMax - (tmpReloadTwimeSteps * (GameMaster.levelsInfo[lineNumber].reloadLevel - 1));
-        lineControll.reloadTime = tmpReloadTwimeSteps;
+        float tmpReloadTimeSteps = (reloadMax - reloadMin) / 100;
+        tmpReloadTimeSteps = reloadMax - (tmpReloadTimeSteps * (GameMaster.levelsInfo[lineNumber].reloadLevel - 1));
+        lineControll.reloadTime = tmpReloadTimeSteps;
     }
     BigInteger Pow(BigInteger big, int pow)
     {
@@ -997,9 +992,9 @@ public class LineManager : MonoBehaviour
             level = 100;
         }
 
-        float tmpRateTwimeSteps = (rateMax - rateMin) / 100;
-        tmpRateTwimeSteps = rateMax - (tmpRateTwimeSteps * (level - 1));
-        return tmpRateTwimeSteps;
+        float tmpRateTimeSteps = (rateMax - rateMin) / 100;
+        tmpRateTimeSteps = rateMax - (tmpRateTimeSteps * (level - 1));
+        return tmpRateTimeSteps;
     }
 
     public BigInteger GetPerShotEarningValueForPanel(int level)

@@ -15,7 +15,7 @@ public class OfflineIncentivice : MonoBehaviour
     public TextMeshProUGUI earningTxt;
     float timer = 0;
     float longHandleSpeed = 12;
-    float smallHanldeSpeed = 1;
+    float smallHandleSpeed = 1;
     public float multiplyer = 5;
     float maxTime = 3;
     float maxTimeCoe;
@@ -65,7 +65,7 @@ public class OfflineIncentivice : MonoBehaviour
             // The hands turn backwards in z; the long hand moves 12 times as fast as the small
             // one.
             longHandle.transform.localEulerAngles = new Vector3(0, 0, longHandle.transform.localEulerAngles.z - Time.deltaTime * multiplyer * longHandleSpeed);
-            smallHandle.transform.localEulerAngles = new Vector3(0, 0, smallHandle.transform.localEulerAngles.z - Time.deltaTime * multiplyer * smallHanldeSpeed);
+            smallHandle.transform.localEulerAngles = new Vector3(0, 0, smallHandle.transform.localEulerAngles.z - Time.deltaTime * multiplyer * smallHandleSpeed);
 
             if (timer >= maxTimeCoe * 3)
                 earningTxt.text = third;
