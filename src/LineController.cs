@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using belnoVex;
-using DG.Tweening;
 
 public class LineController : MonoBehaviour {
 
@@ -135,7 +134,7 @@ public class LineController : MonoBehaviour {
                 }
 
                 if (lManager.isInView || GameMaster.levelsInfo.Count - 3 <= lManager.lineNumber) {
-                    BigInteger tmp = (BigInteger)(VIPPower * GameMaster.prestigeLevel[lManager.lineNumber] * difference * bulletShootAtSameTimeCount) * earning * LinesCalculator._Instance.coeficient*(BigInteger)LinesCalculator._Instance.nukeCoeficient;
+                    BigInteger tmp = VIPPower * GameMaster.prestigeLevel[lManager.lineNumber] * difference * bulletShootAtSameTimeCount * earning * LinesCalculator._Instance.coeficient*LinesCalculator._Instance.nukeCoeficient;
                     GameController._Instance.AddMoney(tmp, true);
                     tmpBullet++;
                     bool flameIsPlaying = false;
