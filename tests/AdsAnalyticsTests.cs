@@ -10,7 +10,7 @@ using UnityEngine.Video;
 using Xunit;
 using static Harness;
 
-/// <summary>J13 ads over MoPub, J14 analytics and notifications, J16 GPC cross-promotion.</summary>
+/// <summary>Ads over MoPub, analytics and notifications, GPC cross-promotion.</summary>
 [Collection("Engine")]
 public class AdsAnalyticsTests
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 using static Harness;
 
-/// <summary>J17: gun and target animations, and the VIP showcase guns.</summary>
+/// <summary>Gun and target animations, and the VIP showcase guns.</summary>
 [Collection("Engine")]
 public class AnimationTests
 {

@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J2: GameMaster's save and load.</summary>
+/// <summary>GameMaster's save and load.</summary>
 [Collection("Engine")]
 public class BootTests
 {

@@ -13,7 +13,7 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
 
-/// <summary>J15: the CrossPromotion kit against the campaign server stand-in on loopback.</summary>
+/// <summary>The CrossPromotion kit against the campaign server stand-in on loopback.</summary>
 [Collection("Engine")]
 public class CrossPromotionTests : IDisposable
 {

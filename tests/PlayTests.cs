@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Harness;
 
-/// <summary>J4 shooting, J5 upgrades, J6 unlocking rows, J7 levels, through the game scene.</summary>
+/// <summary>Shooting, upgrades, unlocking rows, levels, through the game scene.</summary>
 [Collection("Engine")]
 public class PlayTests
 {

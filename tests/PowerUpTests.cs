@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Harness;
 
-/// <summary>J8: bonus offers, timed modes, x2 coin and the VIP daily Fire Frenzy.</summary>
+/// <summary>Bonus offers, timed modes, x2 coin and the VIP daily Fire Frenzy.</summary>
 [Collection("Engine")]
 public class PowerUpTests
 {
@@ -237,7 +237,7 @@ public class PowerUpTests
     }
 }
 
-/// <summary>J9: offline earnings on start and on focus, old and new time panels, caps.</summary>
+/// <summary>Offline earnings on start and on focus, old and new time panels, caps.</summary>
 [Collection("Engine")]
 public class PowerUpOfflineTests
 {

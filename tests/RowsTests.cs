@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Harness;
 
-/// <summary>J3: LinesCalculator orders, numbers, colours and positions the rows and totals their earnings.</summary>
+/// <summary>LinesCalculator orders, numbers, colours and positions the rows and totals their earnings.</summary>
 [Collection("Engine")]
 public class RowsTests
 {

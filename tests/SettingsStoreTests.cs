@@ -8,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 using static Harness;
 
-/// <summary>J10 settings, J11 purchases, J12 rating, J18 policy links, J19 small callbacks.</summary>
+/// <summary>Settings, purchases, rating, policy links, small callbacks.</summary>
 [Collection("Engine")]
 public class SettingsStoreTests
 {
@@ -154,7 +154,7 @@ public class SettingsStoreTests
 
     /// <summary>
     /// Restore from the subscription panel (SetButton keeps its button hidden, so it is called): the
-    /// loading panel shows until the answer, then NotificationWindow the result (J19's alert modes).
+    /// loading panel shows until the answer, then NotificationWindow the result (its alert modes).
     /// </summary>
     [Theory]
     [InlineData("none", false, "Restore Failed", "Please check your connection")]

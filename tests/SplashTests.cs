@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 using static Harness;
 
-/// <summary>J1: the splash scene's GDPR consent and loading of the game scene.</summary>
+/// <summary>The splash scene's GDPR consent and loading of the game scene.</summary>
 [Collection("Engine")]
 public class SplashTests
 {
