@@ -82,7 +82,7 @@ namespace CrossPromotion
 			}
 
 			Sprite maskSprite = Resources.Load<Sprite>("Sprites/square/mask_square_video_" + version);
-			Texture maskTexture = (Texture)Resources.Load<Texture>("Sprites/square/mask_square_video_" + version);
+			Texture maskTexture = Resources.Load<Texture>("Sprites/square/mask_square_video_" + version);
 			videoZone.GetComponent<Image>().sprite = maskSprite;
 			videoPlayer.GetComponent<RawImage>().texture = maskTexture;
 			videoZone.GetComponent<Image>().SetNativeSize();
